@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using UnityEngine;
 using UnityStandIn;
 using Xunit;
@@ -46,6 +47,35 @@ public sealed class Session
         }
         Assert.DoesNotContain("Exception", output.ToString());
         return output.ToString();
+    }
+
+    public bool Visible(string path) => !Do("show " + path).Contains("No active object");
+
+    // ends the turn and plays it out, answering what the game asks on the way; returns what it printed
+    public string EndTurn(bool accept = false)
+    {
+        StringBuilder seen = new StringBuilder(Do("click Canvas/EndTurnButton"));
+        for (int i = 0; i < 1000; i++)
+        {
+            seen.Append(Do("wait 5"));
+            if (Visible("Canvas/EndTurnButton"))
+            {
+                return seen.ToString();
+            }
+            if (Visible("Canvas/ProposalPopup"))
+            {
+                bool refuse = !accept && Visible("Canvas/ProposalPopup/RefuseButton");
+                seen.Append(Do("show Canvas/ProposalPopup", refuse ? "click Canvas/ProposalPopup/RefuseButton" : "click Canvas/ProposalPopup/AcceptButton"));
+            }
+            foreach (string popup in new[] { "OfficerGainedPopup/ConfirmButton", "Prebattle/ConfirmPrebattleButton", "BattleReport/ConfirmReportButton" })
+            {
+                if (Visible("Canvas/" + popup))
+                {
+                    seen.Append(Do("show Canvas/" + popup.Split('/')[0], "click Canvas/" + popup));
+                }
+            }
+        }
+        throw new Exception("the turn did not end");
     }
 
     public static T Find<T>(string tag) where T : Component => GameObject.FindWithTag(tag).GetComponent<T>();
