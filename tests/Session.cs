@@ -52,28 +52,30 @@ public sealed class Session
     public bool Visible(string path) => !Do("show " + path).Contains("No active object");
 
     // ends the turn and plays it out, answering what the game asks on the way; returns what it printed
-    public string EndTurn(bool accept = false)
+    public string EndTurn(bool accept = false) => Do("click Canvas/EndTurnButton") + PlayOut(accept);
+
+    // runs frames until the player's turn (or what stop looks for) shows, answering popups and battles
+    public string PlayOut(bool accept = false, Func<string, bool> stop = null)
     {
-        StringBuilder seen = new StringBuilder(Do("click Canvas/EndTurnButton"));
-        for (int i = 0; i < 1000; i++)
+        StringBuilder seen = new StringBuilder();
+        for (int i = 0; i < 2000; i++)
         {
-            seen.Append(Do("wait 5"));
-            if (Visible("Canvas/EndTurnButton"))
+            string screen = Do("show Canvas");
+            seen.Append(screen);
+            if (stop != null ? stop(screen) : screen.Contains("Canvas/EndTurnButton: "))
             {
                 return seen.ToString();
             }
-            if (Visible("Canvas/ProposalPopup"))
+            string answer = "wait";
+            foreach (string button in new[] { accept ? "ProposalPopup/AcceptButton" : "ProposalPopup/RefuseButton", "ProposalPopup/AcceptButton",
+                "OfficerGainedPopup/ConfirmButton", "Prebattle/ConfirmPrebattleButton", "BattleReport/ConfirmReportButton" })
             {
-                bool refuse = !accept && Visible("Canvas/ProposalPopup/RefuseButton");
-                seen.Append(Do("show Canvas/ProposalPopup", refuse ? "click Canvas/ProposalPopup/RefuseButton" : "click Canvas/ProposalPopup/AcceptButton"));
-            }
-            foreach (string popup in new[] { "OfficerGainedPopup/ConfirmButton", "Prebattle/ConfirmPrebattleButton", "BattleReport/ConfirmReportButton" })
-            {
-                if (Visible("Canvas/" + popup))
+                if (answer == "wait" && screen.Contains("Canvas/" + button + ": "))
                 {
-                    seen.Append(Do("show Canvas/" + popup.Split('/')[0], "click Canvas/" + popup));
+                    answer = "click Canvas/" + button;
                 }
             }
+            seen.Append(Do(answer));
         }
         throw new Exception("the turn did not end");
     }

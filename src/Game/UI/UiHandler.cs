@@ -62,8 +62,8 @@ public partial class UiHandler : MonoBehaviour
                     {
                         sfxHandler.PlaySound("click");
                         diplomacyHandler.MakeProposal(targetFactionId, currentPlayer.GetPlayerId(), 7, officer.GetOfficerId());
-                        proposalsSentThisTurn.Add(targetFactionId);
-                        DisplayDiplomacy(targetFactionId);
+                        proposalsSentThisTurn.Add(currentPlayer.GetPlayerId());
+                        DisplayDiplomacy(currentPlayer.GetPlayerId());
 
 
                     });

@@ -65,6 +65,9 @@ public partial class UiHandler : MonoBehaviour
 		if (currentPlayer.isHuman == false && !proposalsSentThisTurn.Contains(currentPlayer.GetPlayerId()) && !observerMode) 
 		{
 			Player humanPlayer = gameHandler.GetCurrentPlayer();
+			ceasefire12Button.gameObject.SetActive(false);
+			ceasefire24Button.gameObject.SetActive(false);
+			ceasefirePermanentButton.gameObject.SetActive(false);
 			
 			if (diplomacyHandler.GetCeasefireInt(humanPlayer.GetPlayerId() , currentPlayer.GetPlayerId()) == 999)
 			{
@@ -298,6 +301,7 @@ public partial class UiHandler : MonoBehaviour
 					string message = playerHandler.GetPlayer(proposerId).GetFactionLeader().GetName() + " has integrated " + playerHandler.GetPlayer(currentPlayerId).GetFactionLeader().GetName() + " into their faction!";
 					LogMessage(message, playerHandler.GetPlayerColor(proposerId));
 					gameHandler.PlayerDefeated(defeatedPlayer, humanPlayer);
+					gameHandler.PlayerInputGiven();
 					proposalPopup.gameObject.SetActive(false);
 				});
 				proposalPopup.Find("RefuseButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => {sfxHandler.PlaySound("click");gameHandler.PlayerInputGiven(); proposalPopup.gameObject.SetActive(false);});

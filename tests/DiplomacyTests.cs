@@ -1,0 +1,188 @@
+using System.Linq;
+using Xunit;
+
+public class DiplomacyTests
+{
+    private const string Window = "Canvas/DiplomacyWindow/";
+    private const string Popup = "Canvas/ProposalPopup/";
+
+    private static DiplomacyHandler Diplomacy => Session.Game.diplomacyHandler;
+
+    private static Player Faction(int id) => Session.Game.players[id];
+
+    private static Officer Named(string name) => Session.Game.officerHandler.GetOfficerByName(name);
+
+    private static Session Window_(int faction)
+    {
+        Session session = Session.LeaderGame();
+        session.Do("click Canvas/LeftBar/Diplomacy/ViewDiploButton", "click " + Window + "Factions/" + faction + "/Button");
+        return session;
+    }
+
+    [Fact]
+    public void TheWindowListsFactionsAndTheirRelations()
+    {
+        Session session = Session.LeaderGame();
+        Diplomacy.ModifyRelation(4, 3, 30);
+        Diplomacy.ceasefireDict[3][6] = 5;
+        Diplomacy.ceasefireDict[6][3] = 5;
+        Faction(11).defeated = true;
+        string own = session.Do("click Canvas/LeftBar/Diplomacy/ViewDiploButton", "show Canvas/DiplomacyWindow");
+
+        Assert.Contains("FactionHeader: Celestia", own);
+        Assert.Equal(12, own.Split('\n').Count(line => line.Contains("/Factions/") && !line.Contains("/Button")));
+        Assert.DoesNotContain("Hisan", own);
+        Assert.Contains("Relations/3/FactionLeaderName: Luna", own);
+        Assert.Contains("Relations/3/OurOpinion: 30", own);
+        Assert.Contains("Relations/5/CeasefireValue: Ceasefire 5", own);
+        Assert.DoesNotContain("Offers/", own);
+
+        string luna = session.Do("click " + Window + "Factions/4/Button", "show Canvas/DiplomacyWindow");
+        Assert.Contains("FactionHeader: Luna", luna);
+        Assert.Contains("Relations/3/FactionLeaderName: Celestia", luna);
+        Assert.Contains("Relations/3/TheirOpinion: 30", luna);
+        Assert.Contains("Offers/Ceasefire12Turns", luna);
+        Assert.DoesNotContain("Offers/Ceasefire24Turns", luna);
+        Assert.DoesNotContain("Offers/AllyButtons", luna);
+    }
+
+    [Fact]
+    public void OffersFollowTheRelationOfTheFactionViewed()
+    {
+        Session session = Session.LeaderGame();
+        Diplomacy.ModifyRelation(3, 4, 200);
+        Diplomacy.ceasefireDict[3][5] = 999;
+        Diplomacy.ceasefireDict[5][3] = 999;
+        string friendly = session.Do("click Canvas/LeftBar/Diplomacy/ViewDiploButton", "click " + Window + "Factions/4/Button", "show " + Window + "Offers");
+        Assert.Contains("Ceasefire24Turns", friendly);
+        Assert.Contains("CeasefirePerm", friendly);
+        string ally = session.Do("click " + Window + "Factions/5/Button", "show " + Window + "Offers");
+        Assert.Contains("AllyButtons/IntegrateButton/Label: Integrate1000", ally);
+        Assert.Contains("CeasefirePerm/Label: Cancel", ally);
+        Assert.DoesNotContain("Ceasefire24Turns", ally);
+
+        string hostile = session.Do("click " + Window + "Factions/6/Button", "show " + Window + "Offers");
+        Assert.Contains("Ceasefire12Turns", hostile);
+        Assert.DoesNotContain("Ceasefire24Turns", hostile);
+        Assert.DoesNotContain("CeasefirePerm", hostile);
+    }
+
+    [Fact]
+    public void AProposalClosesTheOffersAndTheAiAnswersAtTheEndOfTheTurn()
+    {
+        Session session = Window_(4);
+        session.Do("click " + Window + "Offers/Ceasefire12Turns");
+        Assert.Equal(2500, Faction(3).GetGold());
+        Assert.DoesNotContain("Offers/", session.Do("show Canvas/DiplomacyWindow"));
+
+        session.Do("click " + Window + "Factions/5/Button", "click " + Window + "Offers/GiftOfficer");
+        Assert.Contains("Button/Label: Gift", session.Do("show Canvas/CenterWindow/OfficerSelect"));
+        session.Do("click Canvas/CenterWindow/OfficerSelect/OfficerList/2/Button");
+        Assert.DoesNotContain("Offers/", session.Do("click " + Window + "Factions/5/Button", "show Canvas/DiplomacyWindow"));
+        session.Do("click " + Window + "Factions/0/Button", "click " + Window + "Offers/DemandOfficer");
+        Assert.Contains("Button/Label: Demand", session.Do("show Canvas/CenterWindow/OfficerSelect"));
+
+        session.EndTurn();
+
+        Assert.Contains("Celestia has signed a 12 turn ceasefire with Luna!", session.Do("show Canvas/ActionLog"));
+        Assert.StartsWith("Ceasefire", Diplomacy.GetDiploStatus(3, 4));
+        Assert.Contains(Named("Flash Sentry"), Faction(5).GetOfficers());
+        Assert.DoesNotContain(Named("Flash Sentry"), Faction(3).GetOfficers());
+    }
+
+    [Fact]
+    public void GiftsAndDemandsOfGoldAreSent()
+    {
+        Session session = Window_(4);
+        session.Do("click " + Window + "Offers/GiftButton");
+        Assert.Equal(2000, Faction(3).GetGold());
+        session.Do("click " + Window + "Factions/6/Button", "click " + Window + "Offers/DemandGold");
+
+        session.EndTurn();
+
+        Assert.True(Diplomacy.GetRelation(4, 3) > 0);
+        Assert.True(Diplomacy.GetRelation(6, 3) < 0);
+        Assert.Equal(2000 + Session.Game.players[3].ownedNodes.Sum(node => node.GetNodeIncome()) - 60, Faction(3).GetGold());
+    }
+
+    // the AI faction's proposal, as its turn makes them, shown once the turn reaches it
+    private static string Proposed(Session session, int proposer, int kind, string officer = null)
+    {
+        session.PlayOut();
+        Diplomacy.MakeProposal(proposer, 3, kind, officer == null ? -1 : Named(officer).GetOfficerId());
+        session.Do("click Canvas/EndTurnButton");
+        session.PlayOut(stop: screen => screen.Contains(">" + Faction(proposer).GetFactionLeader().GetName() + "</color> has sent us"));
+        return session.Do("show Canvas/ProposalPopup");
+    }
+
+    [Fact]
+    public void AcceptedCeasefiresAndAlliancesAreSigned()
+    {
+        Session session = Session.LeaderGame();
+        string popup = Proposed(session, 4, 1);
+        Assert.Contains("Header: <#656CB9>Luna</color> has sent us a proposal:", popup);
+        Assert.Contains("Message: We would like to sign a 12-turn ceasefire with you", popup);
+        session.Do("click " + Popup + "AcceptButton");
+        Assert.Equal(12, Diplomacy.GetCeasefireInt(3, 4));
+        Assert.Contains("Luna has signed a 12 turn ceasefire with Celestia!", session.Do("show Canvas/ActionLog"));
+
+        Assert.Contains("24-turn ceasefire", Proposed(session, 5, 2));
+        session.Do("click " + Popup + "AcceptButton");
+        Assert.Equal(24, Diplomacy.GetCeasefireInt(5, 3));
+        Assert.Contains("permanent alliance", Proposed(session, 6, 3));
+        session.Do("click " + Popup + "AcceptButton");
+        Assert.Equal("Ally", Diplomacy.GetDiploStatus(3, 6));
+        Assert.Contains("cancelled our alliance", Proposed(session, 6, 5));
+        Assert.DoesNotContain("RefuseButton", session.Do("show Canvas/ProposalPopup"));
+        session.Do("click " + Popup + "AcceptButton");
+        Assert.Equal(10, Diplomacy.GetCeasefireInt(3, 6));
+        Assert.Contains("12-turn ceasefire", Proposed(session, 7, 1));
+        session.Do("click " + Popup + "RefuseButton");
+        Assert.Equal(0, Diplomacy.GetCeasefireInt(3, 7));
+        session.EndTurn();
+    }
+
+    [Fact]
+    public void AcceptedGiftsAndDemandsMoveGoldAndOfficers()
+    {
+        Session session = Session.LeaderGame();
+        Assert.Contains("gift of 1000 gold", Proposed(session, 4, 6));
+        int gold = Faction(3).GetGold();
+        session.Do("click " + Popup + "AcceptButton");
+        Assert.Equal(gold + 1000, Faction(3).GetGold());
+        Assert.Equal(25, Diplomacy.GetRelation(3, 4));
+
+        Assert.Contains("service of <#EBAFD1>Shining Armor</color>", Proposed(session, 0, 7, "Shining Armor"));
+        session.Do("click " + Popup + "AcceptButton");
+        Assert.Contains(Named("Shining Armor"), Faction(3).GetOfficers());
+        Assert.True(session.Visible("Canvas/OfficerGainedPopup"));
+        session.Do("click Canvas/OfficerGainedPopup/ConfirmButton");
+
+        Assert.Contains("send us 1000 gold", Proposed(session, 9, 8));
+        gold = Faction(3).GetGold();
+        int adagio = Faction(9).GetGold();
+        session.Do("click " + Popup + "AcceptButton");
+        Assert.Equal(gold - 1000, Faction(3).GetGold());
+        Assert.Equal(adagio + 1000, Faction(9).GetGold());
+
+        Assert.Contains("send us <#64DCB7>Starlight Glimmer</color>", Proposed(session, 8, 9, "Starlight Glimmer"));
+        session.Do("click " + Popup + "AcceptButton");
+        Assert.Contains(Named("Starlight Glimmer"), Faction(8).GetOfficers());
+        Assert.DoesNotContain(Named("Starlight Glimmer"), Faction(3).GetOfficers());
+        session.EndTurn();
+    }
+
+    [Fact]
+    public void AcceptingIntegrationHandsOverThePlayersLandAndTheTurnGoesOn()
+    {
+        Session session = Session.LeaderGame();
+        Assert.Contains("integrate you into our faction", Proposed(session, 4, 4));
+        session.Do("click " + Popup + "AcceptButton");
+
+        Assert.Same(Faction(4), Session.Game.GetNodeDict()[3].GetComponent<Node>().GetOwner());
+        Assert.Contains(Named("Twilight Sparkle"), Faction(4).GetOfficers());
+        Assert.True(Faction(3).defeated);
+        session.PlayOut();
+        Assert.Contains("FactionLeaderName: Observer", session.Do("show Canvas/TopBar"));
+    }
+}
