@@ -12,11 +12,12 @@ public sealed class Session
 {
     private ConsolePlayer player;
 
-    public Session(int seed = 7)
+    // a new run of the program; saves go to a fresh folder unless one is given
+    public Session(int seed = 7, string saves = null)
     {
         PlayerPrefs.DeleteAll();
         UnityEngine.Random.InitState(seed);
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "celestia-tests-" + Guid.NewGuid().ToString("N"));
+        Application.persistentDataPath = saves ?? Path.Combine(Path.GetTempPath(), "celestia-tests-" + Guid.NewGuid().ToString("N"));
         SceneBuilder.RegisterScenes();
         Do(() => player = new ConsolePlayer("MainMenu"));
     }
@@ -45,7 +46,7 @@ public sealed class Session
         {
             Console.SetOut(previous);
         }
-        Assert.DoesNotContain("Exception", output.ToString());
+        Assert.False(output.ToString().Contains("Exception"), output.ToString());
         return output.ToString();
     }
 

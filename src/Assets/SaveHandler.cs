@@ -65,7 +65,7 @@ public class SaveHandler : MonoBehaviour
 
         //SAVE GameHandler
         SaveGame.Save(saveSlot.ToString() + "neutralOfficerNames", gameHandler.neutralOfficerNames);
-        SaveGame.Save(saveSlot.ToString() + "Turn", gameHandler.turn);
+        SaveGame.Save(saveSlot.ToString() + "turn", gameHandler.turn);
         SaveGame.Save(saveSlot.ToString() + "playerFactionid", gameHandler.playerFactionid);
         SaveGame.Save(saveSlot.ToString() + "factionAmount", gameHandler.factionAmount);
 

@@ -235,7 +235,8 @@ namespace UnityStandIn
         private static string Tint(Color color)
         {
             Color32 c = color;
-            return c.r == 255 && c.g == 255 && c.b == 255 ? "" : " (#" + c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2") + ")";
+            string alpha = c.a == 255 ? "" : c.a.ToString("X2");
+            return c.r == 255 && c.g == 255 && c.b == 255 && alpha == "" ? "" : " (#" + c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2") + alpha + ")";
         }
     }
 }

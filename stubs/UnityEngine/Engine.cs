@@ -66,23 +66,7 @@ namespace UnityEngine
             keysDown.Clear();
             foreach (Object obj in pendingDestroy.ToArray())
             {
-                if (obj is GameObject g)
-                {
-                    if (g.transform.parent is null)
-                    {
-                        roots.Remove(g);
-                    }
-                    else
-                    {
-                        g.transform.parent.Children.Remove(g.transform);
-                    }
-                    MarkDestroyed(g);
-                }
-                else if (obj is Component c)
-                {
-                    c.gameObject.components.Remove(c);
-                    c.destroyed = true;
-                }
+                DestroyNow(obj);
             }
             pendingDestroy.Clear();
             behaviours.RemoveAll(b => b.destroyed);
@@ -93,6 +77,27 @@ namespace UnityEngine
                 LoadScene(sceneName);
                 // the new scene shows once its first frame has run
                 RunFrame();
+            }
+        }
+
+        internal static void DestroyNow(Object obj)
+        {
+            if (obj is GameObject g && !g.destroyed)
+            {
+                if (g.transform.parent is null)
+                {
+                    roots.Remove(g);
+                }
+                else
+                {
+                    g.transform.parent.Children.Remove(g.transform);
+                }
+                MarkDestroyed(g);
+            }
+            else if (obj is Component c)
+            {
+                c.gameObject.components.Remove(c);
+                c.destroyed = true;
             }
         }
 

@@ -56,6 +56,8 @@ namespace UnityEngine
                 Engine.pendingDestroy.Add(obj);
             }
         }
+
+        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
     }
 
     public sealed class GameObject : Object

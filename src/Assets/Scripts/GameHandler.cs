@@ -2166,6 +2166,7 @@ public class GameHandler : MonoBehaviour
         }
         newPlayer.isHuman = newPlayerData.isHuman;
         newPlayer.isNeutral = newPlayerData.isNeutral;
+        newPlayer.defeated = newPlayerData.defeated;
         playerHandler.players[id] = newPlayer;
         playerHandler.playerColors[id] = newPlayer.playerColor;
     }

@@ -55,6 +55,7 @@ public class UnitHandler : MonoBehaviour
         tempUnit.totalUnitMag = storedUnit.totalUnitMag;
         tempUnit.color = storedUnit.color;
         tempUnit.raised = storedUnit.raised;
+        managedUnits.Remove(tempUnit.id);
         tempUnit.id = storedUnit.id;
         tempUnit.color = storedUnit.color;
 

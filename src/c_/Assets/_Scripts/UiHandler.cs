@@ -165,7 +165,7 @@ public partial class UiHandler : MonoBehaviour
         newLogMessage.transform.GetComponent<TextMeshProUGUI>().text = message;
         newLogMessage.transform.GetComponent<TextMeshProUGUI>().color = messageColor;
         if (actionLogList.childCount == 100) {
-            Destroy(actionLogList.GetChild(0).gameObject);
+            DestroyImmediate(actionLogList.GetChild(0).gameObject);
         }
 
 

@@ -639,7 +639,6 @@ public class NodeHandler : MonoBehaviour
             officerHandler.GetOfficerById(node.governorId).isGovernor = true;
             officerHandler.GetOfficerById(node.governorId).SetGovernedNode(n);
         }
-        n.ModifyTroopsRaised(node.GetTroopsRaised());
         n.barracksLevel = node.barracksLevel;
         n.marketLevel = node.marketLevel;
         n.fortificationsLevel = node.fortificationsLevel;
