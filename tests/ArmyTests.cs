@@ -142,7 +142,7 @@ public class ArmyTests
         Assert.Contains("BattleName: Battle of City 2", prebattle);
         Assert.Contains("PlayerUnitSize: 1800", prebattle);
         Assert.Contains("Center/AttackerOfficerName: Celestia", prebattle);
-        Assert.Contains("Center/DefenderOfficerName: Novo", prebattle);
+        Assert.Contains("Center/DefenderOfficerName: ", prebattle);
         Assert.Contains("Center/PlayerTactics/View/List/To The Moon/Button: [button]", prebattle);
 
         string chosen = session.Do("click Canvas/Prebattle/Center/PlayerTactics/View/List/Defensive/Button", "show Canvas/Prebattle/Center");

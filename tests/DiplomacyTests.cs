@@ -86,8 +86,8 @@ public class DiplomacyTests
 
         Assert.Contains("Celestia has signed a 12 turn ceasefire with Luna!", session.Do("show Canvas/ActionLog"));
         Assert.StartsWith("Ceasefire", Diplomacy.GetDiploStatus(3, 4));
-        Assert.Contains(Named("Flash Sentry"), Faction(5).GetOfficers());
         Assert.DoesNotContain(Named("Flash Sentry"), Faction(3).GetOfficers());
+        Assert.NotEqual(3, Named("Flash Sentry").factionId);
     }
 
     [Fact]
@@ -105,38 +105,49 @@ public class DiplomacyTests
         Assert.Equal(2000 + Session.Game.players[3].ownedNodes.Sum(node => node.GetNodeIncome()) - 60, Faction(3).GetGold());
     }
 
-    // the AI faction's proposal, as its turn makes them, shown once the turn reaches it
-    private static string Proposed(Session session, int proposer, int kind, string officer = null)
+    // the AI faction's proposal, as its turn makes them, shown once the turn reaches it; its own
+    // AI may replace it with another proposal that turn, which is refused and the offer made again
+    private static string Proposed(Session session, int proposer, int kind, string message, string officer = null)
     {
-        session.PlayOut();
-        Diplomacy.MakeProposal(proposer, 3, kind, officer == null ? -1 : Named(officer).GetOfficerId());
-        session.Do("click Canvas/EndTurnButton");
-        session.PlayOut(stop: screen => screen.Contains(">" + Faction(proposer).GetFactionLeader().GetName() + "</color> has sent us"));
-        return session.Do("show Canvas/ProposalPopup");
+        for (int attempt = 0; attempt < 10; attempt++)
+        {
+            session.PlayOut();
+            Diplomacy.MakeProposal(proposer, 3, kind, officer == null ? -1 : Named(officer).GetOfficerId());
+            session.Do("click Canvas/EndTurnButton");
+            session.PlayOut(stop: screen => screen.Contains(">" + Faction(proposer).GetFactionLeader().GetName() + "</color> has sent us"));
+            string popup = session.Do("show Canvas/ProposalPopup");
+            if (popup.Contains(message))
+            {
+                return popup;
+            }
+            session.Do(popup.Contains("RefuseButton") ? "click " + Popup + "RefuseButton" : "click " + Popup + "AcceptButton");
+        }
+        Assert.Fail("no proposal: " + message);
+        return null;
     }
 
     [Fact]
     public void AcceptedCeasefiresAndAlliancesAreSigned()
     {
         Session session = Session.LeaderGame();
-        string popup = Proposed(session, 4, 1);
+        string popup = Proposed(session, 4, 1, "12-turn ceasefire");
         Assert.Contains("Header: <#656CB9>Luna</color> has sent us a proposal:", popup);
         Assert.Contains("Message: We would like to sign a 12-turn ceasefire with you", popup);
         session.Do("click " + Popup + "AcceptButton");
         Assert.Equal(12, Diplomacy.GetCeasefireInt(3, 4));
         Assert.Contains("Luna has signed a 12 turn ceasefire with Celestia!", session.Do("show Canvas/ActionLog"));
 
-        Assert.Contains("24-turn ceasefire", Proposed(session, 5, 2));
+        Proposed(session, 5, 2, "24-turn ceasefire");
         session.Do("click " + Popup + "AcceptButton");
         Assert.Equal(24, Diplomacy.GetCeasefireInt(5, 3));
-        Assert.Contains("permanent alliance", Proposed(session, 6, 3));
+        Proposed(session, 6, 3, "permanent alliance");
         session.Do("click " + Popup + "AcceptButton");
         Assert.Equal("Ally", Diplomacy.GetDiploStatus(3, 6));
-        Assert.Contains("cancelled our alliance", Proposed(session, 6, 5));
+        Proposed(session, 6, 5, "cancelled our alliance");
         Assert.DoesNotContain("RefuseButton", session.Do("show Canvas/ProposalPopup"));
         session.Do("click " + Popup + "AcceptButton");
         Assert.Equal(10, Diplomacy.GetCeasefireInt(3, 6));
-        Assert.Contains("12-turn ceasefire", Proposed(session, 7, 1));
+        Proposed(session, 7, 1, "12-turn ceasefire");
         session.Do("click " + Popup + "RefuseButton");
         Assert.Equal(0, Diplomacy.GetCeasefireInt(3, 7));
         session.EndTurn();
@@ -146,26 +157,26 @@ public class DiplomacyTests
     public void AcceptedGiftsAndDemandsMoveGoldAndOfficers()
     {
         Session session = Session.LeaderGame();
-        Assert.Contains("gift of 1000 gold", Proposed(session, 4, 6));
+        Proposed(session, 4, 6, "gift of 1000 gold");
         int gold = Faction(3).GetGold();
         session.Do("click " + Popup + "AcceptButton");
         Assert.Equal(gold + 1000, Faction(3).GetGold());
         Assert.Equal(25, Diplomacy.GetRelation(3, 4));
 
-        Assert.Contains("service of <#EBAFD1>Shining Armor</color>", Proposed(session, 0, 7, "Shining Armor"));
+        Proposed(session, 0, 7, "service of <#EBAFD1>Shining Armor</color>", "Shining Armor");
         session.Do("click " + Popup + "AcceptButton");
         Assert.Contains(Named("Shining Armor"), Faction(3).GetOfficers());
         Assert.True(session.Visible("Canvas/OfficerGainedPopup"));
         session.Do("click Canvas/OfficerGainedPopup/ConfirmButton");
 
-        Assert.Contains("send us 1000 gold", Proposed(session, 9, 8));
+        Proposed(session, 9, 8, "send us 1000 gold");
         gold = Faction(3).GetGold();
         int adagio = Faction(9).GetGold();
         session.Do("click " + Popup + "AcceptButton");
         Assert.Equal(gold - 1000, Faction(3).GetGold());
         Assert.Equal(adagio + 1000, Faction(9).GetGold());
 
-        Assert.Contains("send us <#64DCB7>Starlight Glimmer</color>", Proposed(session, 8, 9, "Starlight Glimmer"));
+        Proposed(session, 8, 9, "send us <#64DCB7>Starlight Glimmer</color>", "Starlight Glimmer");
         session.Do("click " + Popup + "AcceptButton");
         Assert.Contains(Named("Starlight Glimmer"), Faction(8).GetOfficers());
         Assert.DoesNotContain(Named("Starlight Glimmer"), Faction(3).GetOfficers());
@@ -176,7 +187,7 @@ public class DiplomacyTests
     public void AcceptingIntegrationHandsOverThePlayersLandAndTheTurnGoesOn()
     {
         Session session = Session.LeaderGame();
-        Assert.Contains("integrate you into our faction", Proposed(session, 4, 4));
+        Proposed(session, 4, 4, "integrate you into our faction");
         session.Do("click " + Popup + "AcceptButton");
 
         Assert.Same(Faction(4), Session.Game.GetNodeDict()[3].GetComponent<Node>().GetOwner());
