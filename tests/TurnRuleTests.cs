@@ -171,3 +171,40 @@ public class UprisingTests
         session.EndTurn();
     }
 }
+
+public class MapColourTests
+{
+    private static LineRenderer LineBetween(int a, int b)
+    {
+        foreach (GameObject connection in GameObject.FindGameObjectsWithTag("Connection"))
+        {
+            LineRenderer line = connection.GetComponent<LineRenderer>();
+            Vector3 start = line.positions[0];
+            Vector3 end = line.positions[1];
+            Vector3 from = Session.Game.GetNodeDict()[a].transform.position;
+            Vector3 to = Session.Game.GetNodeDict()[b].transform.position;
+            if (start.x == from.x && start.y == from.y && end.x == to.x && end.y == to.y)
+            {
+                return line;
+            }
+        }
+        return null;
+    }
+
+    [Fact]
+    public void LinesTakeTheColourOfOneOwnerAndBlobsTheirOwnersColour()
+    {
+        Session session = Session.LeaderGame();
+        Node luna = Session.Game.GetNodeDict()[4].GetComponent<Node>();
+        luna.SetOwner(Session.Game.players[3]);
+        session.EndTurn();
+
+        Color32 celestia = Session.Game.players[3].GetPlayerColor();
+        Assert.Equal(celestia, (Color32)LineBetween(3, 4).startColor);
+        Assert.Equal(new Color32(255, 255, 255, 255), (Color32)LineBetween(14, 15).endColor);
+        Assert.Equal((Color32)Color.grey, (Color32)LineBetween(2, 3).startColor);
+        SpriteRenderer blob = luna.borderBlob.GetComponent<SpriteRenderer>();
+        Assert.Equal(celestia, (Color32)blob.color);
+        Assert.True(luna.borderBlob.transform.localScale.x > Session.Game.GetNodeDict()[20].GetComponent<Node>().borderBlob.transform.localScale.x);
+    }
+}

@@ -46,20 +46,9 @@ namespace UnityEngine.UI
         }
 
         private float current;
-        private float min;
         private float max = 1f;
 
         public SliderEvent onValueChanged { get; } = new SliderEvent();
-
-        public float minValue
-        {
-            get => min;
-            set
-            {
-                min = value;
-                this.value = current;
-            }
-        }
 
         public float maxValue
         {
@@ -71,13 +60,13 @@ namespace UnityEngine.UI
             }
         }
 
-        // kept within minValue..maxValue; listeners hear of a change
+        // kept within 0..maxValue; listeners hear of a change
         public float value
         {
             get => current;
             set
             {
-                float clamped = value < min ? min : value > max ? max : value;
+                float clamped = value < 0 ? 0 : value > max ? max : value;
                 if (clamped != current)
                 {
                     current = clamped;

@@ -115,7 +115,7 @@ namespace UnityEngine
             }
         }
 
-        private static bool Live(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.inScene && b.gameObject.activeInHierarchy;
+        private static bool Live(MonoBehaviour b) => !b.destroyed && b.gameObject.inScene && b.gameObject.activeInHierarchy;
 
         internal static void Awake(Component c)
         {
