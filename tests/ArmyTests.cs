@@ -134,10 +134,7 @@ public class ArmyTests
     {
         Session session = RaisedUnit(1800);
         session.Do("click Canvas/SelectedObjectPanel/UnitDetails/ButtonMove", "click Node2/City", "click Canvas/EndTurnButton");
-        for (int i = 0; i < 200 && !session.Visible("Canvas/Prebattle"); i++)
-        {
-            session.Do(session.Visible("Canvas/ProposalPopup/RefuseButton") ? "click Canvas/ProposalPopup/RefuseButton" : "wait");
-        }
+        session.PlayOut(stop: screen => screen.Contains("Canvas/Prebattle/"));
         string prebattle = session.Do("show Canvas/Prebattle");
         Assert.Contains("BattleName: Battle of City 2", prebattle);
         Assert.Contains("PlayerUnitSize: 1800", prebattle);
@@ -158,17 +155,7 @@ public class ArmyTests
         Assert.Equal(1800 - int.Parse(report.Split("AttackerCasualties: ")[1].Split(' ')[0]), unit.GetSize());
 
         session.Do("click Canvas/BattleReport/ConfirmReportButton");
-        for (int i = 0; i < 300 && !session.Visible("Canvas/EndTurnButton"); i++)
-        {
-            foreach (string button in new[] { "Prebattle/ConfirmPrebattleButton", "BattleReport/ConfirmReportButton", "ProposalPopup/RefuseButton", "ProposalPopup/AcceptButton" })
-            {
-                if (session.Visible("Canvas/" + button))
-                {
-                    session.Do("click Canvas/" + button);
-                }
-            }
-            session.Do("wait");
-        }
+        session.PlayOut();
         Assert.Equal(2, Session.Game.GetTurn());
     }
 

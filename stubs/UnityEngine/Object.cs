@@ -110,7 +110,7 @@ namespace UnityEngine
             active = value;
         }
 
-        internal T GetExisting<T>() where T : Component
+        internal T GetExisting<T>()
         {
             foreach (Component c in components)
             {
@@ -119,17 +119,15 @@ namespace UnityEngine
                     return found;
                 }
             }
-            return null;
+            return default(T);
         }
 
         public T GetComponent<T>()
         {
-            foreach (Component c in components)
+            T existing = GetExisting<T>();
+            if (existing != null)
             {
-                if (c is T found)
-                {
-                    return found;
-                }
+                return existing;
             }
             // the scenes' UI layout is not in the source: engine components a script asks for are supplied
             if (typeof(Component).IsAssignableFrom(typeof(T)) && typeof(T).Assembly == typeof(Object).Assembly
