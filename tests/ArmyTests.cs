@@ -10,8 +10,7 @@ public class ArmyTests
     private static Session RaisedUnit(int size = 1200)
     {
         Session session = Session.LeaderGame("Celestia");
-        session.Do("click Node3/City", "click Canvas/LeftBar/City/RaiseButton", "click " + Raise + "Autoform",
-            "set " + Raise + "Slider " + size, "click " + Raise + "RaiseTheUnitButton");
+        session.RaiseAtCapital(size);
         return session;
     }
 

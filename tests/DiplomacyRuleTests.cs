@@ -6,12 +6,6 @@ public class DiplomacyRuleTests
 
     private static Player Faction(int id) => Session.Game.players[id];
 
-    private static void Ceasefire(int a, int b, int turns)
-    {
-        Diplomacy.ceasefireDict[a][b] = turns;
-        Diplomacy.ceasefireDict[b][a] = turns;
-    }
-
     // Luna (4) proposes to Chrysalis (5), who answers as the AI does at the end of the turn
     private static void Answered(int kind, int lunaSeenByChrysalis, int officerId = -1)
     {
@@ -26,7 +20,7 @@ public class DiplomacyRuleTests
     public void ARelationChangeSpreadsToAlliesAndFriends()
     {
         Session.LeaderGame();
-        Ceasefire(3, 6, 999);
+        Session.Ceasefire(3, 6, 999);
         Diplomacy.relationDict[7][3] = 20;
         Diplomacy.relationDict[8][3] = -20;
 
@@ -43,9 +37,9 @@ public class DiplomacyRuleTests
     public void CeasefiresCountDownAndRelationsDrift()
     {
         Session.LeaderGame();
-        Ceasefire(3, 4, 12);
-        Ceasefire(3, 5, 1);
-        Ceasefire(3, 6, 999);
+        Session.Ceasefire(3, 4, 12);
+        Session.Ceasefire(3, 5, 1);
+        Session.Ceasefire(3, 6, 999);
         Diplomacy.relationDict[3][7] = 10;
         Diplomacy.relationDict[3][8] = -10;
         Faction(9).GetFactionLeader().traits.Add("Honest");

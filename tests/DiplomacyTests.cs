@@ -24,8 +24,7 @@ public class DiplomacyTests
     {
         Session session = Session.LeaderGame();
         Diplomacy.ModifyRelation(4, 3, 30);
-        Diplomacy.ceasefireDict[3][6] = 5;
-        Diplomacy.ceasefireDict[6][3] = 5;
+        Session.Ceasefire(3, 6, 5);
         Faction(11).defeated = true;
         string own = session.Do("click Canvas/LeftBar/Diplomacy/ViewDiploButton", "show Canvas/DiplomacyWindow");
 
@@ -51,8 +50,7 @@ public class DiplomacyTests
     {
         Session session = Session.LeaderGame();
         Diplomacy.ModifyRelation(3, 4, 200);
-        Diplomacy.ceasefireDict[3][5] = 999;
-        Diplomacy.ceasefireDict[5][3] = 999;
+        Session.Ceasefire(3, 5, 999);
         string friendly = session.Do("click Canvas/LeftBar/Diplomacy/ViewDiploButton", "click " + Window + "Factions/4/Button", "show " + Window + "Offers");
         Assert.Contains("Ceasefire24Turns", friendly);
         Assert.Contains("CeasefirePerm", friendly);

@@ -18,8 +18,7 @@ public class SaveLoadTests
     public void SavingAndLoadingTwiceKeepsEachUnitOnce()
     {
         Session session = Session.LeaderGame();
-        session.Do("click Node3/City", "click Canvas/LeftBar/City/RaiseButton", "click Canvas/CenterWindow/RaiseTroopsWindow/Autoform",
-            "set Canvas/CenterWindow/RaiseTroopsWindow/Slider 1000", "click Canvas/CenterWindow/RaiseTroopsWindow/RaiseTheUnitButton");
+        session.RaiseAtCapital(1000);
         session.EndTurn();
         int raised = Game.GetNodeDict()[3].GetComponent<Node>().troopsRaised;
         SaveIn(session, 1);
@@ -79,9 +78,8 @@ public class SavedGameTests
     public void ASavedGameLoadsAsItWasInANewRun()
     {
         Session session = Session.LeaderGame();
-        session.Do("click Node3/City", "click Canvas/LeftBar/City/RaiseButton", "click Canvas/CenterWindow/RaiseTroopsWindow/Autoform",
-            "set Canvas/CenterWindow/RaiseTroopsWindow/Slider 900", "click Canvas/CenterWindow/RaiseTroopsWindow/RaiseTheUnitButton",
-            "click Canvas/LeftBar/City/BuildButton", "click Canvas/CenterWindow/BuildMenu/Marketplace/Button");
+        session.RaiseAtCapital(900);
+        session.Do("click Canvas/LeftBar/City/BuildButton", "click Canvas/CenterWindow/BuildMenu/Marketplace/Button");
         for (int turn = 0; turn < 4; turn++)
         {
             session.EndTurn();

@@ -83,6 +83,21 @@ public sealed class Session
 
     public static T Find<T>(string tag) where T : Component => GameObject.FindWithTag(tag).GetComponent<T>();
 
+    // raises a unit of the given size at Celestia's capital, officers by Autoform; returns it
+    public Unit RaiseAtCapital(int size)
+    {
+        Do("click Node3/City", "click Canvas/LeftBar/City/RaiseButton", "click Canvas/CenterWindow/RaiseTroopsWindow/Autoform",
+            "set Canvas/CenterWindow/RaiseTroopsWindow/Slider " + size, "click Canvas/CenterWindow/RaiseTroopsWindow/RaiseTheUnitButton");
+        return Game.unitHandler.GetUnit(Game.players[3].units[Game.players[3].units.Count - 1]);
+    }
+
+    // both factions hold the same ceasefire (999: an alliance), as a signed treaty leaves them
+    public static void Ceasefire(int faction, int other, int turns)
+    {
+        Game.diplomacyHandler.ceasefireDict[faction][other] = turns;
+        Game.diplomacyHandler.ceasefireDict[other][faction] = turns;
+    }
+
     public static GameHandler Game => Find<GameHandler>("GameHandler");
 
     public static Session LeaderGame(string leader = "Celestia")

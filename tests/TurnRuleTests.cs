@@ -7,20 +7,6 @@ public class TurnRuleTests
 {
     private static Node NodeAt(int id) => Session.Game.GetNodeDict()[id].GetComponent<Node>();
 
-    private static Unit RaiseAtCapital(Session session, int size)
-    {
-        session.Do("click Node3/City", "click Canvas/LeftBar/City/RaiseButton", "click Canvas/CenterWindow/RaiseTroopsWindow/Autoform",
-            "set Canvas/CenterWindow/RaiseTroopsWindow/Slider " + size, "click Canvas/CenterWindow/RaiseTroopsWindow/RaiseTheUnitButton");
-        return Session.Game.unitHandler.GetUnit(Session.Game.players[3].units.Last());
-    }
-
-    private static void SetCeasefire(int faction, int other, int turns)
-    {
-        DiplomacyHandler diplomacy = Session.Game.diplomacyHandler;
-        diplomacy.ceasefireDict[faction][other] = turns;
-        diplomacy.ceasefireDict[other][faction] = turns;
-    }
-
     [Fact]
     public void TacticsCounterByTheirTagsUnlessBothCounterEachOther()
     {
@@ -41,16 +27,16 @@ public class TurnRuleTests
     public void RoutesGoAroundCeasefiresButThroughAllies()
     {
         Session session = Session.LeaderGame();
-        Unit unit = RaiseAtCapital(session, 500);
+        Unit unit = session.RaiseAtCapital(500);
         NodeHandler nodes = Session.Game.nodeHandler;
 
         Assert.Equal(new[] { 2, 1 }, nodes.RouteFromTo(NodeAt(3), NodeAt(1), unit).Select(n => n.GetId()));
-        SetCeasefire(3, 2, 12);
+        Session.Ceasefire(3, 2, 12);
         List<Node> around = nodes.RouteFromTo(NodeAt(3), NodeAt(1), unit);
         Assert.Equal(28, around.Count);
         Assert.DoesNotContain(NodeAt(2), around);
         Assert.Empty(nodes.RouteFromTo(NodeAt(3), NodeAt(2), unit));
-        SetCeasefire(3, 2, 999);
+        Session.Ceasefire(3, 2, 999);
         Assert.Equal(new[] { 2, 1 }, nodes.RouteFromTo(NodeAt(3), NodeAt(1), unit).Select(n => n.GetId()));
     }
 
@@ -58,9 +44,9 @@ public class TurnRuleTests
     public void AUnitStopsBeforeLandUnderCeasefire()
     {
         Session session = Session.LeaderGame();
-        Unit unit = RaiseAtCapital(session, 500);
+        Unit unit = session.RaiseAtCapital(500);
         unit.SetTargetNode(NodeAt(1));
-        SetCeasefire(3, 2, 12);
+        Session.Ceasefire(3, 2, 12);
 
         session.EndTurn();
 
@@ -72,7 +58,7 @@ public class TurnRuleTests
     public void AnUndefendedCityIsTakenAndItsOnlyOwnerDefeated()
     {
         Session session = Session.LeaderGame();
-        Unit unit = RaiseAtCapital(session, 1800);
+        Unit unit = session.RaiseAtCapital(1800);
         Node target = NodeAt(2);
         target.ModifyTroops(-target.GetGarrison());
         unit.SetTargetNode(target);
