@@ -53,14 +53,6 @@ namespace BayatGames.SaveGameFree
                 }
                 return members;
             }
-
-            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
-            {
-                JsonProperty property = base.CreateProperty(member, memberSerialization);
-                property.Readable = true;
-                property.Writable = true;
-                return property;
-            }
         }
     }
 }
