@@ -74,7 +74,7 @@ namespace UnityStandIn
                     if (field != null)
                     {
                         field.text = typed.Length > 1 ? typed[1] : "";
-                        Guard(() => field.onEndEdit.Invoke(field.text));
+                        Engine.Guard(() => field.onEndEdit.Invoke(field.text));
                     }
                     break;
                 case "set":
@@ -82,7 +82,7 @@ namespace UnityStandIn
                     Slider slider = Component<Slider>(setting[0]);
                     if (slider != null && setting.Length > 1)
                     {
-                        Guard(() => slider.value = float.Parse(setting[1], CultureInfo.InvariantCulture));
+                        Engine.Guard(() => slider.value = float.Parse(setting[1], CultureInfo.InvariantCulture));
                     }
                     break;
                 case "key":
@@ -104,18 +104,6 @@ namespace UnityStandIn
             }
         }
 
-        private static void Guard(Action action)
-        {
-            try
-            {
-                action();
-            }
-            catch (Exception e)
-            {
-                Engine.LogException(e);
-            }
-        }
-
         private void Click(string path)
         {
             GameObject target = Resolve(path);
@@ -125,11 +113,11 @@ namespace UnityStandIn
             }
             if (target.GetExisting<Button>() is Button button)
             {
-                Guard(button.onClick.Invoke);
+                Engine.Guard(button.onClick.Invoke);
             }
             else if (target.GetExisting<Toggle>() is Toggle toggle)
             {
-                Guard(() => toggle.isOn = !toggle.isOn);
+                Engine.Guard(() => toggle.isOn = !toggle.isOn);
             }
             else
             {

@@ -147,19 +147,20 @@ namespace UnityEngine
             {
                 return;
             }
+            Guard(() => m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, null, null));
+        }
+
+        // a script's exception is logged and the frame goes on, as in Unity
+        internal static void Guard(Action action)
+        {
             try
             {
-                m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, null, null);
+                action();
             }
             catch (Exception e)
             {
-                LogException(e);
+                Console.WriteLine(e.GetType().Name + ": " + e.Message + Environment.NewLine + e.StackTrace);
             }
-        }
-
-        internal static void LogException(Exception e)
-        {
-            Console.WriteLine(e.GetType().Name + ": " + e.Message + Environment.NewLine + e.StackTrace);
         }
 
         private static MethodInfo Method(Type type, string method)
