@@ -154,6 +154,9 @@ public class ArmyTests
         Assert.Equal(1800 - int.Parse(report.Split("AttackerCasualties: ")[1].Split(' ')[0]), unit.GetSize());
 
         session.Do("click Canvas/BattleReport/ConfirmReportButton");
+        session.PlayOut(stop: screen => screen.Contains("Canvas/Prebattle/"));
+        // the next battle's Confirm runs once: one click sound, not one per battle so far
+        Assert.Single(session.Do("click Canvas/Prebattle/ConfirmPrebattleButton").Split("Sounds/click")[1..]);
         session.PlayOut();
         Assert.Equal(2, Session.Game.GetTurn());
     }

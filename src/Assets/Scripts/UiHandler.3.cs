@@ -549,6 +549,7 @@ public partial class UiHandler : MonoBehaviour
 
         #endregion
         
+        prebattle.transform.Find("ConfirmPrebattleButton").GetComponent<Button>().onClick.RemoveAllListeners();
         prebattle.transform.Find("ConfirmPrebattleButton").GetComponent<Button>().onClick.AddListener(delegate
         {
             sfxHandler.PlaySound("click");
