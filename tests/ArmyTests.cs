@@ -156,7 +156,7 @@ public class ArmyTests
         session.Do("click Canvas/BattleReport/ConfirmReportButton");
         session.PlayOut(stop: screen => screen.Contains("Canvas/Prebattle/"));
         // the next battle's Confirm runs once: one click sound, not one per battle so far
-        Assert.Single(session.Do("click Canvas/Prebattle/ConfirmPrebattleButton").Split("Sounds/click")[1..]);
+        Assert.Equal(1, session.Do("click Canvas/Prebattle/ConfirmPrebattleButton").Split('\n').Count(line => line.Contains("Sounds/click")));
         session.PlayOut();
         Assert.Equal(2, Session.Game.GetTurn());
     }
