@@ -28,12 +28,9 @@ public partial class UiHandler : MonoBehaviour
         officerDetailMenu.transform.Find("VisitButton").GetComponent<Button>().onClick.RemoveAllListeners();
         officerDetailMenu.transform.Find("GiftButton").GetComponent<Button>().onClick.RemoveAllListeners();
 
-        if (observerMode == true || currentlyViewedOfficer == currentPlayer.GetFactionLeader())
-        {
-            officerDetailMenu.transform.Find("BanishButton").gameObject.SetActive(false);
-            officerDetailMenu.transform.Find("VisitButton").gameObject.SetActive(false);
-            officerDetailMenu.transform.Find("GiftButton").gameObject.SetActive(false);
-        }
+        officerDetailMenu.transform.Find("BanishButton").gameObject.SetActive(false);
+        officerDetailMenu.transform.Find("VisitButton").gameObject.SetActive(false);
+        officerDetailMenu.transform.Find("GiftButton").gameObject.SetActive(false);
 
         
         officerDetailMenu.transform.Find("Image").GetComponent<Image>().sprite = officer.GetPortrait();

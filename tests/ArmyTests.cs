@@ -26,7 +26,9 @@ public class ArmyTests
         string list = session.Do("click " + Raise + "Flank2/Button", "click Canvas/CenterWindow/OfficerSelectButtons/SortPOW", "show Canvas/CenterWindow/OfficerSelect");
         Assert.True(list.IndexOf("Flash Sentry") < list.IndexOf("Twilight Sparkle"));
         session.Do("click Canvas/CenterWindow/OfficerSelect/OfficerList/1/Button");
-        Assert.Contains("Flank2/OfficerName: Flash Sentry", session.Do("show " + Raise + "Flank2"));
+        string picked = session.Do("show " + Raise + "Flank2");
+        Assert.Contains("Flank2/OfficerName: Flash Sentry", picked);
+        Assert.Contains("Flank2/LOYValue: 80", picked);
         string formed = session.Do("click " + Raise + "Autoform", "set " + Raise + "Slider 1200", "show Canvas/CenterWindow/RaiseTroopsWindow");
         Assert.Contains("Center/OfficerName: Celestia", formed);
         Assert.Contains("Flank1/OfficerName: Twilight Sparkle", formed);
@@ -159,6 +161,24 @@ public class ArmyTests
         Assert.Equal(1, session.Do("click Canvas/Prebattle/ConfirmPrebattleButton").Split('\n').Count(line => line.Contains("Sounds/click")));
         session.PlayOut();
         Assert.Equal(2, Session.Game.GetTurn());
+    }
+
+    // what the battle at Novo's city costs its defenders, the city fortified to the given level once the battle is set
+    private static int DefenderCasualties(int fortifications)
+    {
+        Session session = RaisedUnit(1800);
+        session.Do("click Canvas/SelectedObjectPanel/UnitDetails/ButtonMove", "click Node2/City", "click Canvas/EndTurnButton");
+        session.PlayOut(stop: screen => screen.Contains("Canvas/Prebattle/"));
+        Session.Game.GetNodeDict()[2].GetComponent<Node>().fortificationsLevel = fortifications;
+        string report = session.Do("click Canvas/Prebattle/ConfirmPrebattleButton", "wait 3", "show Canvas/BattleReport");
+        return int.Parse(report.Split("DefenderCasualties: ")[1].Split(' ')[0]);
+    }
+
+    [Fact]
+    public void FortificationsCutTheDamageTheirOwnerTakes()
+    {
+        int open = DefenderCasualties(0);
+        Assert.Equal((int)(open * (1 - 3 / 10f)), DefenderCasualties(3));
     }
 
     [Fact]

@@ -58,6 +58,7 @@ public class DiplomacyTests
         Assert.Contains("AllyButtons/IntegrateButton/Label: Integrate1000", ally);
         Assert.Contains("CeasefirePerm/Label: Cancel", ally);
         Assert.DoesNotContain("Ceasefire24Turns", ally);
+        Assert.Contains("CeasefirePerm/Label: Alliance", session.Do("click " + Window + "Factions/4/Button", "show " + Window + "Offers"));
 
         string hostile = session.Do("click " + Window + "Factions/6/Button", "show " + Window + "Offers");
         Assert.Contains("Ceasefire12Turns", hostile);

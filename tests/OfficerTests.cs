@@ -43,6 +43,8 @@ public class OfficerTests
     public void RecruitingOffersFiveNeutralsAndHiresThePickedOne()
     {
         Session session = Session.LeaderGame();
+        // a friend who is not an officer is passed over, as seeking does
+        Named("Celestia").friends.Add("Nobody");
         string candidates = session.Do("click Canvas/LeftBar/Officers/OfficersRecruitButton", "show Canvas/CenterWindow/OfficerSelect");
 
         Assert.Equal(5, candidates.Split('\n').Count(line => line.Contains("/Name: ")));
@@ -133,11 +135,14 @@ public class OfficerTests
         session.Do("click " + Details + "BanishButton");
         Assert.DoesNotContain(Named("Twilight Sparkle"), Celestia.GetOfficers());
         Assert.Equal(999, Named("Twilight Sparkle").factionId);
+        Assert.False(session.Visible(Details + "GiftButton"));
         Assert.Null(Session.Game.GetNodeDict()[3].GetComponent<Node>().GetGovernor());
         Assert.Equal(2850, Celestia.GetGold());
 
+        OpenDetails(session, "Flash");
         string foreign = OpenDetails(session, "Shining");
         Assert.Contains("GiftButton/Label: Bribe (700g)", foreign);
+        Assert.DoesNotContain("BanishButton", foreign);
         session.Do("click " + Details + "GiftButton");
         Assert.Equal(77, Named("Shining Armor").GetLoyalty());
         Assert.Equal(2150, Celestia.GetGold());
@@ -161,6 +166,8 @@ public class OfficerTests
             Assert.Contains("Friendship deepened between <#64DCB7>Celestia</color> and <#FFFFFF>Trixie</color>!", told);
         }
 
+        OpenDetails(session, "Applejack");
+        Assert.DoesNotContain("VisitButton", OpenDetails(session, "Trixie"));
         foreach (string name in new[] { "Applejack", "Fluttershy" })
         {
             OpenDetails(session, name);
@@ -170,7 +177,9 @@ public class OfficerTests
         OpenDetails(session, "Rarity");
         Assert.False(session.Visible(Details + "VisitButton"));
 
-        // a neutral may ask to join at the end of a story: the stories are drawn at random
+        // a neutral may ask to join at the end of a story: the stories are drawn at random; a friend who
+        // is not an officer makes a friend's story a generic one
+        Named("Fluttershy").friends.Add("Nobody");
         bool hired = false;
         for (int seed = 0; seed < 200 && !hired; seed++)
         {
@@ -183,6 +192,7 @@ public class OfficerTests
                 session.Do("click " + Details + "DialogBox/LeftButton");
                 Assert.Contains(Named("Fluttershy"), Celestia.GetOfficers());
                 Assert.Equal(3, Named("Fluttershy").factionId);
+                Assert.DoesNotContain("Fluttershy", Session.Game.neutralOfficerNames);
                 hired = true;
             }
         }

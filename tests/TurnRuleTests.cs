@@ -143,6 +143,12 @@ public class UprisingTests
         Node canterlot = game.GetNodeDict()[0].GetComponent<Node>();
         canterlot.SetGovernor(armor);
         armor.SetLoyalty(10);
+        // a neutral friend joins the revolt; the factions keep 400 gold, too little to seek him first
+        armor.friends.Add("Discord");
+        foreach (Player faction in game.players.Values.Where(player => !player.isHuman))
+        {
+            faction.ModifyGold(400 - faction.GetGold());
+        }
 
         session.EndTurn();
 
@@ -151,6 +157,8 @@ public class UprisingTests
         Assert.Equal(13, rebel.GetPlayerId());
         Assert.Equal(14, game.factionAmount);
         Assert.DoesNotContain(armor, game.players[0].GetOfficers());
+        Assert.Contains(game.officerHandler.GetOfficerByName("Discord"), rebel.GetOfficers());
+        Assert.DoesNotContain("Discord", game.neutralOfficerNames);
         Assert.True(game.diplomacyHandler.GetRelation(0, 13) <= -100 + 10);
         Assert.Contains("Shining Armor has revolted against their old master and raised their banner at Canterlot!", session.Do("show Canvas/ActionLog"));
         session.EndTurn();

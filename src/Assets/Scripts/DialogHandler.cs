@@ -118,9 +118,9 @@ public class DialogHandler : MonoBehaviour
         playerCharacter = gameHandler.GetCurrentPlayer().GetFactionLeader();
         friend = officerHandler.GetOfficerByName(officerFriends[UnityEngine.Random.Range(0, officerFriends.Count)]);
         // determine if friend is a common friend
-        if (friend == playerCharacter)
+        if (friend == playerCharacter || friend == null)
         {
-            // officer is player character's friend; revert to generic
+            // officer is player character's friend, or the friend is not an officer; revert to generic
             currentDialogId = genericDialogues[UnityEngine.Random.Range(0, genericDialogues.Count)];
         }
         else if (playerCharacter.friends.Contains(friend.GetName()))
@@ -399,6 +399,7 @@ public class DialogHandler : MonoBehaviour
                             uiHandler.SendDialogMessage(PrintName(playerCharacter) + ": I could use someone of your talent.", Color.white);
                             uiHandler.SendDialogMessage(PrintName(conversationPartner) + ": Excellent! I shall serve you with utmost loyalty.", Color.white);
                             gameHandler.GetCurrentPlayer().AddOfficer(conversationPartner);
+                            gameHandler.neutralOfficerNames.Remove(conversationPartner.GetName());
                             uiHandler.OfficerInteractMenu(conversationPartner);
 
                             

@@ -1619,10 +1619,10 @@ public class GameHandler : MonoBehaviour
         float attackerFortBonus = 1f;
         if (attacker.GetOwner() == enterNode.GetOwner())
         {
-            defenderFortBonus = 1 - (enterNode.GetFortificationsLevel() / 10);
+            defenderFortBonus = 1 - (enterNode.GetFortificationsLevel() / 10f);
         } else if (defender.GetOwner() == enterNode.GetOwner())
         {
-            attackerFortBonus = 1 - (enterNode.GetFortificationsLevel() / 10);
+            attackerFortBonus = 1 - (enterNode.GetFortificationsLevel() / 10f);
         }
         refAttackD = (int)(refAttackD * attackerFortBonus);
         refDefenceD = (int)(refDefenceD * defenderFortBonus);
@@ -1931,8 +1931,7 @@ public class GameHandler : MonoBehaviour
         {
             foreach (string fr in ofc.friends)
             {
-                Officer tempOff = officersByName[fr];
-                if (tempOff.factionId == 999)
+                if (officersByName.TryGetValue(fr, out Officer tempOff) && tempOff.factionId == 999)
                 {
                     friendList.Add(tempOff.GetName());
                 }
@@ -2089,6 +2088,7 @@ public class GameHandler : MonoBehaviour
                         if (neutralOfficerNames.Contains(offName))
                         {
                             revoltPlayer.AddOfficer(officersByName[offName]);
+                            neutralOfficerNames.Remove(offName);
                         }
                     }
                     //the host's low loyalty officers also jump off with the revolt

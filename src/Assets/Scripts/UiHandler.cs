@@ -214,6 +214,8 @@ public partial class UiHandler : MonoBehaviour
 							raiseTroopsWindow.transform.Find("Center").transform.Find("POWValue").GetComponent<TextMeshProUGUI>().text = o.GetPow().ToString();
 							raiseTroopsWindow.transform.Find("Center").transform.Find("MAGValue").GetComponent<TextMeshProUGUI>().text = o.GetMag().ToString();
 							raiseTroopsWindow.transform.Find("Center").transform.Find("FRIValue").GetComponent<TextMeshProUGUI>().text = o.GetFri().ToString();
+							raiseTroopsWindow.transform.Find("Center").transform.Find("LOYValue").GetComponent<TextMeshProUGUI>().text = o.GetLoyalty().ToString();
+							raiseTroopsWindow.transform.Find("Center").transform.Find("LOYValue").GetComponent<TextMeshProUGUI>().color = o.GetLoyalty() < 30 ? new Color32(214,30,73,255) : new Color32(255,255,255,255);
 							break;
 						case "flank1":
 							currentUnit.RemoveFlank1();
@@ -224,6 +226,8 @@ public partial class UiHandler : MonoBehaviour
 							raiseTroopsWindow.transform.Find("Flank1").transform.Find("POWValue").GetComponent<TextMeshProUGUI>().text = o.GetPow().ToString();
 							raiseTroopsWindow.transform.Find("Flank1").transform.Find("MAGValue").GetComponent<TextMeshProUGUI>().text = o.GetMag().ToString();
 							raiseTroopsWindow.transform.Find("Flank1").transform.Find("FRIValue").GetComponent<TextMeshProUGUI>().text = o.GetFri().ToString();
+							raiseTroopsWindow.transform.Find("Flank1").transform.Find("LOYValue").GetComponent<TextMeshProUGUI>().text = o.GetLoyalty().ToString();
+							raiseTroopsWindow.transform.Find("Flank1").transform.Find("LOYValue").GetComponent<TextMeshProUGUI>().color = o.GetLoyalty() < 30 ? new Color32(214,30,73,255) : new Color32(255,255,255,255);
 							break;
 						case "flank2":
 							currentUnit.RemoveFlank2();
@@ -234,6 +238,8 @@ public partial class UiHandler : MonoBehaviour
 							raiseTroopsWindow.transform.Find("Flank2").transform.Find("POWValue").GetComponent<TextMeshProUGUI>().text = o.GetPow().ToString();
 							raiseTroopsWindow.transform.Find("Flank2").transform.Find("MAGValue").GetComponent<TextMeshProUGUI>().text = o.GetMag().ToString();
 							raiseTroopsWindow.transform.Find("Flank2").transform.Find("FRIValue").GetComponent<TextMeshProUGUI>().text = o.GetFri().ToString();
+							raiseTroopsWindow.transform.Find("Flank2").transform.Find("LOYValue").GetComponent<TextMeshProUGUI>().text = o.GetLoyalty().ToString();
+							raiseTroopsWindow.transform.Find("Flank2").transform.Find("LOYValue").GetComponent<TextMeshProUGUI>().color = o.GetLoyalty() < 30 ? new Color32(214,30,73,255) : new Color32(255,255,255,255);
 							break;
 					}
 					DisplayUnitInfo(currentUnit);

@@ -145,6 +145,7 @@ public partial class UiHandler : MonoBehaviour
 			if (relation > 150 && diplomacyHandler.GetCeasefireInt(humanPlayer.GetPlayerId() , currentPlayer.GetPlayerId()) != 999)
 			{
 				ceasefirePermanentButton.gameObject.SetActive(true);
+				ceasefirePermanentButton.transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = "Alliance";
 				ceasefirePermanentButton.onClick.RemoveAllListeners();
 				ceasefirePermanentButton.onClick.AddListener(() => { 
 					sfxHandler.PlaySound("click");

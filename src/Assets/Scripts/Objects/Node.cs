@@ -228,7 +228,7 @@ public class Node : MonoBehaviour
  
     public int GetTroopsRaised()
     {
-        return troops;
+        return troopsRaised;
     }
 
     public void ModifyTroopsRaised(int amount)
