@@ -130,12 +130,19 @@ public class ArmyTests
         Assert.Equal(21, Session.Game.GetTurn());
     }
 
-    [Fact]
-    public void APlayerBattleChoosesTacticsAndReports()
+    // a unit of 1800 sent against Novo's city, played on to the battle's pre-battle view
+    private static Session BattleAtNovosCity()
     {
         Session session = RaisedUnit(1800);
         session.Do("click Canvas/SelectedObjectPanel/UnitDetails/ButtonMove", "click Node2/City", "click Canvas/EndTurnButton");
         session.PlayOut(stop: screen => screen.Contains("Canvas/Prebattle/"));
+        return session;
+    }
+
+    [Fact]
+    public void APlayerBattleChoosesTacticsAndReports()
+    {
+        Session session = BattleAtNovosCity();
         string prebattle = session.Do("show Canvas/Prebattle");
         Assert.Contains("BattleName: Battle of City 2", prebattle);
         Assert.Contains("PlayerUnitSize: 1800", prebattle);
@@ -166,9 +173,7 @@ public class ArmyTests
     // what the battle at Novo's city costs its defenders, the city fortified to the given level once the battle is set
     private static int DefenderCasualties(int fortifications)
     {
-        Session session = RaisedUnit(1800);
-        session.Do("click Canvas/SelectedObjectPanel/UnitDetails/ButtonMove", "click Node2/City", "click Canvas/EndTurnButton");
-        session.PlayOut(stop: screen => screen.Contains("Canvas/Prebattle/"));
+        Session session = BattleAtNovosCity();
         Session.Game.GetNodeDict()[2].GetComponent<Node>().fortificationsLevel = fortifications;
         string report = session.Do("click Canvas/Prebattle/ConfirmPrebattleButton", "wait 3", "show Canvas/BattleReport");
         return int.Parse(report.Split("DefenderCasualties: ")[1].Split(' ')[0]);
