@@ -360,49 +360,49 @@ public class TacticHandler : MonoBehaviour
 
 	public string GetDescription(string tactic)
 	{
-		string text = "";
-		string text2 = "#ffffff";
+		string attackSign = "";
+		string attackColour = "#ffffff";
 		if (Mathf.Sign(this.GetTacticAttackBonus(tactic) - 1f) == 1f)
 		{
-			text = "+";
-			text2 = "#60f556";
+			attackSign = "+";
+			attackColour = "#60f556";
 		}
 		if (Mathf.Sign(this.GetTacticAttackBonus(tactic) - 1f) == -1f)
 		{
-			text = "-";
-			text2 = "#d61e49";
+			attackSign = "-";
+			attackColour = "#d61e49";
 		}
-		string text3 = "";
-		string text4 = "#ffffff";
+		string defenceSign = "";
+		string defenceColour = "#ffffff";
 		if (Mathf.Sign(this.GetTacticDefenceBonus(tactic) - 1f) == 1f)
 		{
-			text3 = "+";
-			text4 = "#60f556";
+			defenceSign = "+";
+			defenceColour = "#60f556";
 		}
 		if (Mathf.Sign(this.GetTacticDefenceBonus(tactic) - 1f) == -1f)
 		{
-			text3 = "-";
-			text4 = "#d61e49";
+			defenceSign = "-";
+			defenceColour = "#d61e49";
 		}
-		string text5 = text + Mathf.RoundToInt(Mathf.Abs(this.GetTacticAttackBonus(tactic) * 100f - 100f)).ToString() + "%";
-		text5 = string.Concat(new string[]
+		string attackText = attackSign + Mathf.RoundToInt(Mathf.Abs(this.GetTacticAttackBonus(tactic) * 100f - 100f)).ToString() + "%";
+		attackText = string.Concat(new string[]
 		{
 			"<",
-			text2,
+			attackColour,
 			">Attack ",
-			text5,
+			attackText,
 			"</color>"
 		});
-		string text6 = text3 + Mathf.RoundToInt(Mathf.Abs(this.GetTacticDefenceBonus(tactic) * 100f - 100f)).ToString() + "%";
-		text6 = string.Concat(new string[]
+		string defenceText = defenceSign + Mathf.RoundToInt(Mathf.Abs(this.GetTacticDefenceBonus(tactic) * 100f - 100f)).ToString() + "%";
+		defenceText = string.Concat(new string[]
 		{
 			"<",
-			text4,
+			defenceColour,
 			">Defence ",
-			text6,
+			defenceText,
 			"</color>"
 		});
-		string text7 = "";
+		string effectText = "";
 		if (tactic != null)
 		{
 			if (!(tactic == "Pillage"))
@@ -411,37 +411,37 @@ public class TacticHandler : MonoBehaviour
 				{
 					if (tactic == "Inspire")
 					{
-						text7 = "<#60f556>Attack 8% on all flanks\nDefence 8% on all flanks</color>";
+						effectText = "<#60f556>Attack 8% on all flanks\nDefence 8% on all flanks</color>";
 					}
 					else if (tactic == "Inspiring Speech")
 					{
-						text7 = "<#60f556>Attack 15% on all flanks\nDefence 15% on all flanks</color>";
+						effectText = "<#60f556>Attack 15% on all flanks\nDefence 15% on all flanks</color>";
 					}
 				}
 				else
 				{
-					text7 = "<#60f556>Defence 25% on all flanks</color>";
+					effectText = "<#60f556>Defence 25% on all flanks</color>";
 				}
 			}
 			else
 			{
-				text7 = "Pillage wealth from current node";
+				effectText = "Pillage wealth from current node";
 			}
 		}
-		string text8 = "";
+		string description = "";
 		if (Mathf.RoundToInt(Mathf.Abs(this.GetTacticAttackBonus(tactic) * 100f - 100f)) != 0)
 		{
-			text8 = text8 + text5 + "\n";
+			description = description + attackText + "\n";
 		}
 		if (Mathf.RoundToInt(Mathf.Abs(this.GetTacticDefenceBonus(tactic) * 100f - 100f)) != 0)
 		{
-			text8 = text8 + text6 + "\n";
+			description = description + defenceText + "\n";
 		}
-		if (text7 != "")
+		if (effectText != "")
 		{
-			text8 += text7;
+			description += effectText;
 		}
-		return text8;
+		return description;
 	}
 
 	public float GetTacticAttackBonus(string tactic)
@@ -782,31 +782,31 @@ public class TacticHandler : MonoBehaviour
 
 	public bool TacticIsCounter(string tactic1, string tactic2)
 	{
-		bool flag = false;
-		foreach (string text in this.tacticEffectiveAgainst[tactic1])
+		bool firstCountersSecond = false;
+		foreach (string counteredTag in this.tacticEffectiveAgainst[tactic1])
 		{
-			foreach (string b in this.tacticTags[tactic2])
+			foreach (string tacticTag in this.tacticTags[tactic2])
 			{
-				if (b == text)
+				if (tacticTag == counteredTag)
 				{
-					flag = true;
+					firstCountersSecond = true;
 					break;
 				}
 			}
 		}
-		bool flag2 = false;
-		foreach (string text2 in this.tacticEffectiveAgainst[tactic2])
+		bool secondCountersFirst = false;
+		foreach (string counteredTag in this.tacticEffectiveAgainst[tactic2])
 		{
-			foreach (string b2 in this.tacticTags[tactic1])
+			foreach (string tacticTag in this.tacticTags[tactic1])
 			{
-				if (b2 == text2)
+				if (tacticTag == counteredTag)
 				{
-					flag2 = true;
+					secondCountersFirst = true;
 					break;
 				}
 			}
 		}
-		return flag && !flag2;
+		return firstCountersSecond && !secondCountersFirst;
 	}
 
 	private List<string> defaultTactics = new List<string>();
