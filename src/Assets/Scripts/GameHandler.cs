@@ -112,8 +112,7 @@ public class GameHandler : MonoBehaviour
         GameObject[] connectionObj = GameObject.FindGameObjectsWithTag("Connection");
         for (int i = 0; i < connectionObj.Length; i++)
         {
-            GameObject temp = connectionObj[i];
-            connections.Add(temp.GetComponent<Connection>());
+            connections.Add(connectionObj[i].GetComponent<Connection>());
         }
         PlayerTurn();
         uiHandler.UpdateUnitsList();
@@ -142,50 +141,50 @@ public class GameHandler : MonoBehaviour
         {
             for (int i = 0; i < amount; i++)
             {
-                int currFactionId = -1;
+                int leaderOfficerId = -1;
                 switch (i)
                 {
                     case 0:
-                        currFactionId = 0;
+                        leaderOfficerId = 0;
                         break;
                     case 1:
-                        currFactionId = 157;
+                        leaderOfficerId = 157;
                         break;
                     case 2:
-                        currFactionId = 148;
+                        leaderOfficerId = 148;
                         break;
                     case 3:
-                        currFactionId = 6;
+                        leaderOfficerId = 6;
                         break;
                     case 4:
-                        currFactionId = 7;
+                        leaderOfficerId = 7;
                         break;
                     case 5:
-                        currFactionId = 44;
+                        leaderOfficerId = 44;
                         break;
                     case 6:
-                        currFactionId = 146;
+                        leaderOfficerId = 146;
                         break;
                     case 7:
-                        currFactionId = 150;
+                        leaderOfficerId = 150;
                         break;
                     case 8:
-                        currFactionId = 47;
+                        leaderOfficerId = 47;
                         break;
                     case 9:
-                        currFactionId = 53;
+                        leaderOfficerId = 53;
                         break;
                     case 10:
-                        currFactionId = 132;
+                        leaderOfficerId = 132;
                         break;
                     case 11:
-                        currFactionId = 145;
+                        leaderOfficerId = 145;
                         break;
                     case 12:
-                        currFactionId = 198;
+                        leaderOfficerId = 198;
                         break;
                 }
-                Officer newLeader = officerHandler.GetOfficerById(currFactionId);
+                Officer newLeader = officerHandler.GetOfficerById(leaderOfficerId);
                 offNames.Remove(newLeader.GetName());
                 newFactionLeaders.Add(newLeader);
                 newLeader.isFactionLeader = true;
@@ -237,7 +236,6 @@ public class GameHandler : MonoBehaviour
             {
                 nodeObj.GetComponent<Node>().SetOwner(playerHandler.GetPlayer(999));
             }
-            int counter = 0;
             foreach (KeyValuePair<int, Player> plr in players)
             {
                 if (!plr.Value.isNeutral)
@@ -269,7 +267,6 @@ public class GameHandler : MonoBehaviour
                             mainCamera.transform.position = location;
                         }
                 }
-                counter++;
             }
         }
     }
@@ -492,16 +489,16 @@ public class GameHandler : MonoBehaviour
                     if (tempUnit != null && tempUnit.AIGoal == 1)
                     {
                         Node currNode = tempUnit.GetCurrentNode();
-                        bool allicious = true;
+                        bool onlyOwnUnits = true;
                         foreach (int uid in currNode.units)
                         {
                             if (unitHandler.GetUnit(uid) != null && unitHandler.GetUnit(uid).GetOwner() != tempUnit.GetOwner())
                             {
-                                allicious = false;
+                                onlyOwnUnits = false;
                                 break;
                             }
                         }
-                        if (allicious)
+                        if (onlyOwnUnits)
                         {
                             unitToDisband.Add(tempUnit);
                         }
@@ -918,8 +915,7 @@ public class GameHandler : MonoBehaviour
     }
     private void ProcessUnitAction(int stage)
     {
-        Unit currentUnit = null;
-        currentUnit = unitQueue[0];
+        Unit currentUnit = unitQueue[0];
         switch (stage)
         {
             default:
@@ -1104,9 +1100,9 @@ public class GameHandler : MonoBehaviour
         Officer centerOfficer = attacker.GetCenterOfficer();
         Officer flank1Officer = attacker.GetFlank1Officer();
         Officer flank2Officer = attacker.GetFlank2Officer();
-        Officer centerOfficer0 = defender.GetCenterOfficer();
-        Officer flank1Officer0 = defender.GetFlank1Officer();
-        Officer flank2Officer0 = defender.GetFlank2Officer();
+        Officer dCenterOfficer = defender.GetCenterOfficer();
+        Officer dFlank1Officer = defender.GetFlank1Officer();
+        Officer dFlank2Officer = defender.GetFlank2Officer();
         int aCenterPow = 0;
         int dCenterFri = 0;
         int aFlank1Pow = 0;
@@ -1169,9 +1165,9 @@ public class GameHandler : MonoBehaviour
         aFlank2TacticDefenceBonus = tacticHandler.GetTacticDefenceBonus(aFlank2Tactic);
         if (!defender.GetOwner().isHuman)
         {
-            dCenterTactic = ChooseCombatTactic(centerOfficer0);
-            dFlank1Tactic = ChooseCombatTactic(flank1Officer0);
-            dFlank2Tactic = ChooseCombatTactic(flank2Officer0);
+            dCenterTactic = ChooseCombatTactic(dCenterOfficer);
+            dFlank1Tactic = ChooseCombatTactic(dFlank1Officer);
+            dFlank2Tactic = ChooseCombatTactic(dFlank2Officer);
         }
         else
         {
@@ -1351,11 +1347,11 @@ public class GameHandler : MonoBehaviour
             aCenterPow = (int)(centerOfficer.GetPow() * UnityEngine.Random.Range(2, 4) * attack * aCenterTacticAttackBonus);
             int overloadRemainder = aCenterPow;
             centerOfficer.AddXp("pow", 10 + (int)(centerOfficer.GetPow() * 0.1));
-            if (centerOfficer0 != null)
+            if (dCenterOfficer != null)
             {
-                dCenterFri = (int)(centerOfficer0.GetFri() * UnityEngine.Random.Range(1, 3) * defence * dCenterTacticDefenceBonus);
+                dCenterFri = (int)(dCenterOfficer.GetFri() * UnityEngine.Random.Range(1, 3) * defence * dCenterTacticDefenceBonus);
                 overloadRemainder -= dCenterFri;
-                centerOfficer0.AddXp("fri", 10 + (int)(centerOfficer0.GetFri() * 0.1));
+                dCenterOfficer.AddXp("fri", 10 + (int)(dCenterOfficer.GetFri() * 0.1));
             }
             else
             {
@@ -1373,34 +1369,34 @@ public class GameHandler : MonoBehaviour
         else
         {
             aCenterPow = (int)(defOff * UnityEngine.Random.Range(2, 4) * attack * aCenterTacticAttackBonus);
-            int overloadRemainder0 = aCenterPow;
-            if (centerOfficer0 != null)
+            int overloadRemainder = aCenterPow;
+            if (dCenterOfficer != null)
             {
-                dCenterFri = (int)(centerOfficer0.GetFri() * UnityEngine.Random.Range(1, 3) * defence * dCenterTacticDefenceBonus);
-                overloadRemainder0 -= dCenterFri;
-                centerOfficer0.AddXp("fri", 10 + (int)(centerOfficer0.GetFri() * 0.1));
+                dCenterFri = (int)(dCenterOfficer.GetFri() * UnityEngine.Random.Range(1, 3) * defence * dCenterTacticDefenceBonus);
+                overloadRemainder -= dCenterFri;
+                dCenterOfficer.AddXp("fri", 10 + (int)(dCenterOfficer.GetFri() * 0.1));
             }
             else
             {
                 dCenterFri = (int)(defOff * UnityEngine.Random.Range(1, 3) * defence * dCenterTacticDefenceBonus);
-                overloadRemainder0 -= dCenterFri;
+                overloadRemainder -= dCenterFri;
             }
-            if (overloadRemainder0 < 0)
+            if (overloadRemainder < 0)
             {
-                overloadRemainder0 = 0;
+                overloadRemainder = 0;
             }
-            refAttackD += overloadRemainder0;
+            refAttackD += overloadRemainder;
         }
         if (flank1Officer != null)
         {
             aFlank1Pow = (int)(flank1Officer.GetPow() * UnityEngine.Random.Range(2, 4) * attack * aFlank1TacticAttackBonus);
             int overloadRemainder = aFlank1Pow;
             flank1Officer.AddXp("pow", 10 + (int)(flank1Officer.GetPow() * 0.1));
-            if (flank2Officer0 != null)
+            if (dFlank2Officer != null)
             {
-                dFlank2Fri = (int)(flank2Officer0.GetFri() * UnityEngine.Random.Range(1, 3) * defence * dFlank2TacticDefenceBonus);
+                dFlank2Fri = (int)(dFlank2Officer.GetFri() * UnityEngine.Random.Range(1, 3) * defence * dFlank2TacticDefenceBonus);
                 overloadRemainder -= dFlank2Fri;
-                flank2Officer0.AddXp("fri", 10 + (int)(flank2Officer0.GetFri() * 0.1));
+                dFlank2Officer.AddXp("fri", 10 + (int)(dFlank2Officer.GetFri() * 0.1));
             }
             else
             {
@@ -1419,11 +1415,11 @@ public class GameHandler : MonoBehaviour
         {
             aFlank1Pow = (int)(defOff * UnityEngine.Random.Range(2, 4) * attack * aFlank1TacticAttackBonus);
             int overloadRemainder = aFlank1Pow;
-            if (flank2Officer0 != null)
+            if (dFlank2Officer != null)
             {
-                dFlank2Fri = (int)(flank2Officer0.GetFri() * UnityEngine.Random.Range(1, 3) * defence * dFlank2TacticDefenceBonus);
+                dFlank2Fri = (int)(dFlank2Officer.GetFri() * UnityEngine.Random.Range(1, 3) * defence * dFlank2TacticDefenceBonus);
                 overloadRemainder -= dFlank2Fri;
-                flank2Officer0.AddXp("fri", 10 + (int)(flank2Officer0.GetFri() * 0.1));
+                dFlank2Officer.AddXp("fri", 10 + (int)(dFlank2Officer.GetFri() * 0.1));
             }
             else
             {
@@ -1441,11 +1437,11 @@ public class GameHandler : MonoBehaviour
             aFlank2Pow = (int)(flank2Officer.GetPow() * UnityEngine.Random.Range(2, 4) * attack * aFlank2TacticAttackBonus);
             int overloadRemainder = aFlank2Pow;
             flank2Officer.AddXp("pow", 10 + (int)(flank2Officer.GetPow() * 0.1));
-            if (flank1Officer0 != null)
+            if (dFlank1Officer != null)
             {
-                dFlank1Fri = (int)(flank1Officer0.GetFri() * UnityEngine.Random.Range(1, 3) * defence * dFlank1TacticDefenceBonus);
+                dFlank1Fri = (int)(dFlank1Officer.GetFri() * UnityEngine.Random.Range(1, 3) * defence * dFlank1TacticDefenceBonus);
                 overloadRemainder -= dFlank1Fri;
-                flank1Officer0.AddXp("fri", 10 + (int)(flank1Officer0.GetFri() * 0.1));
+                dFlank1Officer.AddXp("fri", 10 + (int)(dFlank1Officer.GetFri() * 0.1));
             }
             else
             {
@@ -1464,11 +1460,11 @@ public class GameHandler : MonoBehaviour
         {
             aFlank2Pow = (int)(defOff * UnityEngine.Random.Range(2, 4) * attack * aFlank2TacticAttackBonus);
             int overloadRemainder = aFlank2Pow;
-            if (flank1Officer0 != null)
+            if (dFlank1Officer != null)
             {
-                dFlank1Fri = (int)(flank1Officer0.GetFri() * UnityEngine.Random.Range(1, 3) * defence * dFlank1TacticDefenceBonus);
+                dFlank1Fri = (int)(dFlank1Officer.GetFri() * UnityEngine.Random.Range(1, 3) * defence * dFlank1TacticDefenceBonus);
                 overloadRemainder -= dFlank1Fri;
-                flank1Officer0.AddXp("fri", 10 + (int)(flank1Officer0.GetFri() * 0.1));
+                dFlank1Officer.AddXp("fri", 10 + (int)(dFlank1Officer.GetFri() * 0.1));
             }
             else
             {
@@ -1481,11 +1477,11 @@ public class GameHandler : MonoBehaviour
             }
             refAttackD += overloadRemainder;
         }
-        if (centerOfficer0 != null)
+        if (dCenterOfficer != null)
         {
-            dCenterPow = (int)(centerOfficer0.GetPow() * UnityEngine.Random.Range(2, 4) * defence * dCenterTacticAttackBonus);
+            dCenterPow = (int)(dCenterOfficer.GetPow() * UnityEngine.Random.Range(2, 4) * defence * dCenterTacticAttackBonus);
             int overloadRemainder = dCenterPow;
-            centerOfficer0.AddXp("pow", 10 + (int)(centerOfficer0.GetPow() * 0.1));
+            dCenterOfficer.AddXp("pow", 10 + (int)(dCenterOfficer.GetPow() * 0.1));
             if (centerOfficer != null)
             {
                 aCenterFri = (int)(centerOfficer.GetFri() * UnityEngine.Random.Range(1, 3) * attack * aCenterTacticDefenceBonus);
@@ -1502,8 +1498,8 @@ public class GameHandler : MonoBehaviour
                 overloadRemainder = 0;
             }
             refDefenceD += overloadRemainder;
-            centerOfficer0.ProgressFriendship(flank1Officer0, 5);
-            centerOfficer0.ProgressFriendship(flank2Officer0, 5);
+            dCenterOfficer.ProgressFriendship(dFlank1Officer, 5);
+            dCenterOfficer.ProgressFriendship(dFlank2Officer, 5);
         }
         else
         {
@@ -1525,11 +1521,11 @@ public class GameHandler : MonoBehaviour
             }
             refDefenceD += overloadRemainder;
         }
-        if (flank1Officer0 != null)
+        if (dFlank1Officer != null)
         {
-            dFlank1Pow = (int)(flank1Officer0.GetPow() * UnityEngine.Random.Range(2, 4) * defence * dFlank1TacticAttackBonus);
+            dFlank1Pow = (int)(dFlank1Officer.GetPow() * UnityEngine.Random.Range(2, 4) * defence * dFlank1TacticAttackBonus);
             int overloadRemainder = dFlank1Pow;
-            flank1Officer0.AddXp("pow", 10 + (int)(flank1Officer0.GetPow() * 0.1));
+            dFlank1Officer.AddXp("pow", 10 + (int)(dFlank1Officer.GetPow() * 0.1));
             if (flank2Officer != null)
             {
                 aFlank2Fri = (int)(flank2Officer.GetFri() * UnityEngine.Random.Range(1, 3) * attack * aFlank2TacticDefenceBonus);
@@ -1546,8 +1542,8 @@ public class GameHandler : MonoBehaviour
                 overloadRemainder = 0;
             }
             refDefenceD += overloadRemainder;
-            flank1Officer0.ProgressFriendship(centerOfficer0, 5);
-            flank1Officer0.ProgressFriendship(flank2Officer0, 5);
+            dFlank1Officer.ProgressFriendship(dCenterOfficer, 5);
+            dFlank1Officer.ProgressFriendship(dFlank2Officer, 5);
         }
         else
         {
@@ -1570,11 +1566,11 @@ public class GameHandler : MonoBehaviour
             }
             refDefenceD += overloadRemainder;
         }
-        if (flank2Officer0 != null)
+        if (dFlank2Officer != null)
         {
-            dFlank2Pow = (int)(flank2Officer0.GetPow() * UnityEngine.Random.Range(2, 4) * defence * dFlank2TacticAttackBonus);
+            dFlank2Pow = (int)(dFlank2Officer.GetPow() * UnityEngine.Random.Range(2, 4) * defence * dFlank2TacticAttackBonus);
             int overloadRemainder = dFlank2Pow;
-            flank2Officer0.AddXp("pow", 10 + (int)(flank2Officer0.GetPow() * 0.1));
+            dFlank2Officer.AddXp("pow", 10 + (int)(dFlank2Officer.GetPow() * 0.1));
             if (flank1Officer != null)
             {
                 aFlank1Fri = (int)(flank1Officer.GetFri() * UnityEngine.Random.Range(1, 2) * attack * aFlank1TacticDefenceBonus);
@@ -1590,8 +1586,8 @@ public class GameHandler : MonoBehaviour
                 overloadRemainder = 0;
             }
             refDefenceD += overloadRemainder;
-            flank2Officer0.ProgressFriendship(centerOfficer0, 5);
-            flank2Officer0.ProgressFriendship(flank1Officer0, 5);
+            dFlank2Officer.ProgressFriendship(dCenterOfficer, 5);
+            dFlank2Officer.ProgressFriendship(dFlank1Officer, 5);
         }
         else
         {
@@ -1727,70 +1723,70 @@ public class GameHandler : MonoBehaviour
         }
         if (defender.GetSize() == 0)
         {
-            if (centerOfficer0 != null)
+            if (dCenterOfficer != null)
             {
-                centerOfficer0.ModifyCooldown(3);
-                centerOfficer0.ModifyLoyalty(-20);
-                if (centerOfficer0.GetLoyalty() < 25)
+                dCenterOfficer.ModifyCooldown(3);
+                dCenterOfficer.ModifyLoyalty(-20);
+                if (dCenterOfficer.GetLoyalty() < 25)
                 {
                     if (Random.Range(0, 2) == 0)
                     {
-                        attacker.GetOwner().AddOfficer(centerOfficer0);
-                        defender.GetOwner().RemoveOfficer(centerOfficer0);
-                        centerOfficer0.ModifyLoyalty(+15);
+                        attacker.GetOwner().AddOfficer(dCenterOfficer);
+                        defender.GetOwner().RemoveOfficer(dCenterOfficer);
+                        dCenterOfficer.ModifyLoyalty(+15);
                         if (attacker.GetOwner().isHuman)
                         {
-                            uiHandler.OfficerGained(centerOfficer0);
+                            uiHandler.OfficerGained(dCenterOfficer);
                         }
                         if (defender.GetOwner().isHuman)
                         {
-                            string logMsg = centerOfficer0.GetName() + " was captured and persuaded to join " + attacker.GetOwner().GetFactionLeader().GetName() + "!";
+                            string logMsg = dCenterOfficer.GetName() + " was captured and persuaded to join " + attacker.GetOwner().GetFactionLeader().GetName() + "!";
                             uiHandler.LogMessage(logMsg, attacker.GetOwner().GetPlayerColor());
                         }
                     }
                 }
             }
-            if (flank1Officer0 != null)
+            if (dFlank1Officer != null)
             {
-                flank1Officer0.ModifyCooldown(3);
-                flank1Officer0.ModifyLoyalty(-20);
-                if (flank1Officer0.GetLoyalty() < 25)
+                dFlank1Officer.ModifyCooldown(3);
+                dFlank1Officer.ModifyLoyalty(-20);
+                if (dFlank1Officer.GetLoyalty() < 25)
                 {
                     if (Random.Range(0, 2) == 0)
                     {
-                        attacker.GetOwner().AddOfficer(flank1Officer0);
-                        defender.GetOwner().RemoveOfficer(flank1Officer0);
-                        flank1Officer0.ModifyLoyalty(+15);
+                        attacker.GetOwner().AddOfficer(dFlank1Officer);
+                        defender.GetOwner().RemoveOfficer(dFlank1Officer);
+                        dFlank1Officer.ModifyLoyalty(+15);
                         if (attacker.GetOwner().isHuman)
                         {
-                            uiHandler.OfficerGained(flank1Officer0);
+                            uiHandler.OfficerGained(dFlank1Officer);
                         }
                         if (defender.GetOwner().isHuman)
                         {
-                            string logMsg = flank1Officer0.GetName() + " was captured and persuaded to join " + attacker.GetOwner().GetFactionLeader().GetName() + "!";
+                            string logMsg = dFlank1Officer.GetName() + " was captured and persuaded to join " + attacker.GetOwner().GetFactionLeader().GetName() + "!";
                             uiHandler.LogMessage(logMsg, attacker.GetOwner().GetPlayerColor());
                         }
                     }
                 }
             }
-            if (flank2Officer0 != null)
+            if (dFlank2Officer != null)
             {
-                flank2Officer0.ModifyCooldown(3);
-                flank2Officer0.ModifyLoyalty(-20);
-                if (flank2Officer0.GetLoyalty() < 25)
+                dFlank2Officer.ModifyCooldown(3);
+                dFlank2Officer.ModifyLoyalty(-20);
+                if (dFlank2Officer.GetLoyalty() < 25)
                 {
                     if (Random.Range(0, 2) == 0)
                     {
-                        attacker.GetOwner().AddOfficer(flank2Officer0);
-                        defender.GetOwner().RemoveOfficer(flank2Officer0);
-                        flank2Officer0.ModifyLoyalty(+15);
+                        attacker.GetOwner().AddOfficer(dFlank2Officer);
+                        defender.GetOwner().RemoveOfficer(dFlank2Officer);
+                        dFlank2Officer.ModifyLoyalty(+15);
                         if (attacker.GetOwner().isHuman)
                         {
-                            uiHandler.OfficerGained(flank2Officer0);
+                            uiHandler.OfficerGained(dFlank2Officer);
                         }
                         if (defender.GetOwner().isHuman)
                         {
-                            string logMsg = flank2Officer0.GetName() + " was captured and persuaded to join " + attacker.GetOwner().GetFactionLeader().GetName() + "!";
+                            string logMsg = dFlank2Officer.GetName() + " was captured and persuaded to join " + attacker.GetOwner().GetFactionLeader().GetName() + "!";
                             uiHandler.LogMessage(logMsg, attacker.GetOwner().GetPlayerColor());
                         }
                     }
@@ -1874,12 +1870,12 @@ public class GameHandler : MonoBehaviour
         dead.defeated = true;
         activePlayers.Remove(dead.GetPlayerId());
         //disband the dead player's units
-        List<Unit> tempDie = new List<Unit>();
+        List<Unit> deadUnits = new List<Unit>();
         foreach (int unit in dead.units)
         {
-            tempDie.Add(unitHandler.GetUnit(unit));
+            deadUnits.Add(unitHandler.GetUnit(unit));
         }
-        foreach (Unit p in tempDie)
+        foreach (Unit p in deadUnits)
         {
             p.Disband();
         }
@@ -1924,7 +1920,7 @@ public class GameHandler : MonoBehaviour
         currentPlayer.ModifyGold(-1000);
         int randRange = 5;
         List<string> neutralCopy = new List<string>(neutralOfficerNames);
-        List<Officer> offThreeList = new List<Officer>();
+        List<Officer> candidates = new List<Officer>();
         //this tries to get an officer that is connected to an already existing officer
         List<string> friendList = new List<string>();
         foreach (Officer ofc in currentPlayer.GetOfficers())
@@ -1941,18 +1937,18 @@ public class GameHandler : MonoBehaviour
         {
             Officer newOfficer = officersByName[friendList[Random.Range(0, friendList.Count)]];
             neutralCopy.Remove(newOfficer.GetName());
-            offThreeList.Add(newOfficer);
+            candidates.Add(newOfficer);
             randRange--;
         }
         for (int i = 0; i < randRange; i++)
         {
             Officer newOfficer = officersByName[neutralCopy[Random.Range(0, neutralCopy.Count)]];
             neutralCopy.Remove(newOfficer.GetName());
-            offThreeList.Add(newOfficer);
+            candidates.Add(newOfficer);
         }
         if (currentPlayer.isHuman)
         {
-            uiHandler.RecruitOfficer(offThreeList);
+            uiHandler.RecruitOfficer(candidates);
         }
     }
     private Unit AIRaiseUnitAtNode(Node node)
@@ -2092,7 +2088,7 @@ public class GameHandler : MonoBehaviour
                         }
                     }
                     //the host's low loyalty officers also jump off with the revolt
-                    List<Officer> hostLoyaltyHalf = new List<Officer>();
+                    List<Officer> disloyalOfficers = new List<Officer>();
                     foreach (Officer tempHostOff in host.officers)
                     {
                         if (tempHostOff.GetLoyalty() <= 30)
@@ -2103,11 +2099,11 @@ public class GameHandler : MonoBehaviour
                                 tempHostOff.GetGovernedNode().ModifyTroops((int)(tempHostOff.GetGovernedNode().GetGarrisonCap() * 0.75));
                             }
                             revoltPlayer.AddOfficer(tempHostOff);
-                            hostLoyaltyHalf.Add(tempHostOff);
+                            disloyalOfficers.Add(tempHostOff);
                             tempHostOff.SetLoyalty(60);
                         }
                     }
-                    foreach (Officer ofc in hostLoyaltyHalf)
+                    foreach (Officer ofc in disloyalOfficers)
                     {
                         host.RemoveOfficer(ofc);
                     }
@@ -2211,8 +2207,7 @@ public class GameHandler : MonoBehaviour
             GameObject[] connectionObj = GameObject.FindGameObjectsWithTag("Connection");
             for (int i = 0; i < connectionObj.Length; i++)
             {
-                GameObject temp = connectionObj[i];
-                connections.Add(temp.GetComponent<Connection>());
+                connections.Add(connectionObj[i].GetComponent<Connection>());
             }
         }
         foreach (Connection conn in connections)
@@ -2288,12 +2283,12 @@ public class GameHandler : MonoBehaviour
             default:
                 break;
             case "Pillage":
-                int temp = unit.GetCurrentNode().GetWealth() * 5;
-                unit.GetOwner().ModifyGold(temp);
+                int pillagedGold = unit.GetCurrentNode().GetWealth() * 5;
+                unit.GetOwner().ModifyGold(pillagedGold);
                 unit.GetCurrentNode().ModifyWealth((int)(unit.GetCurrentNode().GetWealth() * -0.2f));
                 if (unit.GetOwner().isHuman)
                 {
-                    string msg = string.Format("{0} pillaged {1} for {2} gold!", unit.GetName(), unit.GetCurrentNode().GetName(), temp);
+                    string msg = string.Format("{0} pillaged {1} for {2} gold!", unit.GetName(), unit.GetCurrentNode().GetName(), pillagedGold);
                     uiHandler.LogMessage(msg, unit.GetOwner().GetPlayerColor());
                 }
                 break;
