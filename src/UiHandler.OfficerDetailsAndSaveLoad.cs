@@ -84,10 +84,10 @@ public partial class UiHandler : MonoBehaviour
         //Add officer traits to traits list
         foreach (string trait in officer.traits)
         {
-            GameObject newFriend = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-            newFriend.transform.SetParent(officerTraitsList);
-            newFriend.GetComponent<TextMeshProUGUI>().text = trait;
-            newFriend.transform.localScale = new Vector3(1, 1, 1);
+            GameObject newTrait = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
+            newTrait.transform.SetParent(officerTraitsList);
+            newTrait.GetComponent<TextMeshProUGUI>().text = trait;
+            newTrait.transform.localScale = new Vector3(1, 1, 1);
         }
         if (observerMode == false)
         {
@@ -154,7 +154,7 @@ public partial class UiHandler : MonoBehaviour
     public void Save(int saveSlot)
     {
         SaveGame.Save<string>(saveSlot.ToString() + "playerFactionLeader",  gameHandler.GetCurrentPlayer().GetFactionLeader().GetName());
-        SaveGame.Save<string>(saveSlot.ToString() + "currentTurn", (gameHandler.GetTurn().ToString()));
+        SaveGame.Save<string>(saveSlot.ToString() + "currentTurn", gameHandler.GetTurn().ToString());
         saveHandler.Save(saveSlot);
     }
 
@@ -169,14 +169,13 @@ public partial class UiHandler : MonoBehaviour
         saveLoadMenu.gameObject.SetActive(true);
         for (int i = 1; i < 10; i++)
         {
-            int tempI = 0;
-            tempI = i;
+            int slotNumber = i;
             Transform saveSlot = saveLoadMenu.GetChild(i);
             saveSlot.transform.Find("SaveButton" + i.ToString()).GetComponent<Button>().onClick.RemoveAllListeners();
             saveSlot.transform.Find("SaveButton" + i.ToString()).GetComponent<Button>().onClick.AddListener(delegate
             {
                 sfxHandler.PlaySound("click");
-                Load(tempI);
+                Load(slotNumber);
             });
             saveSlot.transform.Find("SaveButton" + i.ToString()).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Load";
             string name = SaveGame.Load<string>(i.ToString() + "playerFactionLeader");
@@ -207,14 +206,13 @@ public partial class UiHandler : MonoBehaviour
         saveLoadMenu.gameObject.SetActive(true);
         for (int i = 1; i < 10; i++)
         {
-            int tempI = 0;
-            tempI = i;
+            int slotNumber = i;
             Transform saveSlot = saveLoadMenu.GetChild(i);
             saveSlot.transform.Find("SaveButton" + i.ToString()).GetComponent<Button>().onClick.RemoveAllListeners();
             saveSlot.transform.Find("SaveButton" + i.ToString()).GetComponent<Button>().onClick.AddListener(delegate
             {
                 sfxHandler.PlaySound("click");
-                Save(tempI);
+                Save(slotNumber);
                 OpenSaveMenu();
             });
             saveSlot.transform.Find("SaveButton" + i.ToString()).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Save";
@@ -246,15 +244,14 @@ public partial class UiHandler : MonoBehaviour
         Dictionary<string, Officer> officersByName = officerHandler.GetOfficersByName();
         if (searchedOfficersList.Count == 0)
         {
-            foreach (string officerByName in officersByName.Keys)
+            foreach (string officerName in officersByName.Keys)
             {
-                if (officerByName.IndexOf(officerSearchField.text, 0, StringComparison.CurrentCultureIgnoreCase) != -1)
+                if (officerName.IndexOf(officerSearchField.text, 0, StringComparison.CurrentCultureIgnoreCase) != -1)
                 {
-                    searchedOfficersList.Add(officersByName[officerByName]);
+                    searchedOfficersList.Add(officersByName[officerName]);
                 }
             }
         }
-        Player currentPlayer = gameHandler.GetCurrentPlayer();
         centerWindow.gameObject.SetActive(true);
         officerSelect.gameObject.SetActive(true);
         officerSelectButtons.gameObject.SetActive(true);

@@ -66,7 +66,7 @@ public partial class UiHandler : MonoBehaviour
             var playerTactics = playerUnit.GetCenterOfficer().GetTactics();
             foreach (var tacticName2 in playerTactics)
             {
-                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
                 tacticListing.gameObject.name = tacticName2;
                 tacticListing.transform.SetParent(playerTacticsList);
                 tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
@@ -100,7 +100,7 @@ public partial class UiHandler : MonoBehaviour
             var playerTactics = tacticHandler.GetDefaultTactics();
             foreach (var tacticName2 in playerTactics)
             {
-                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
                 tacticListing.gameObject.name = tacticName2;
                 tacticListing.transform.SetParent(playerTacticsList);
                 tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
@@ -150,7 +150,7 @@ public partial class UiHandler : MonoBehaviour
             var playerTactics = playerUnit.GetFlank1Officer().GetTactics();
             foreach (var tacticName2 in playerTactics)
             {
-                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
                 tacticListing.gameObject.name = tacticName2;
                 tacticListing.transform.SetParent(playerTacticsList);
                 tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
@@ -184,7 +184,7 @@ public partial class UiHandler : MonoBehaviour
             var playerTactics = tacticHandler.GetDefaultTactics();
             foreach (var tacticName2 in playerTactics)
             {
-                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
                 tacticListing.gameObject.name = tacticName2;
                 tacticListing.transform.SetParent(playerTacticsList);
                 tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
@@ -225,8 +225,8 @@ public partial class UiHandler : MonoBehaviour
 
             var opponentTacticsList = center.transform.GetChild(1).GetChild(0).GetChild(0).transform;
             
-            var friendsDisplay = center.transform.GetChild(0).GetChild(0).GetChild(0).transform;
-            foreach (Transform child in friendsDisplay)
+            var playerTacticsList = center.transform.GetChild(0).GetChild(0).GetChild(0).transform;
+            foreach (Transform child in playerTacticsList)
             {
                 Destroy(child.gameObject);
             }
@@ -234,9 +234,9 @@ public partial class UiHandler : MonoBehaviour
             var playerTactics = playerUnit.GetFlank2Officer().GetTactics();
             foreach (var tacticName2 in playerTactics)
             {
-                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
                 tacticListing.gameObject.name = tacticName2;
-                tacticListing.transform.SetParent(friendsDisplay);
+                tacticListing.transform.SetParent(playerTacticsList);
                 tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
@@ -269,7 +269,7 @@ public partial class UiHandler : MonoBehaviour
             var playerTactics = tacticHandler.GetDefaultTactics();
             foreach (var tacticName2 in playerTactics)
             {
-                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
                 tacticListing.gameObject.name = tacticName2;
                 tacticListing.transform.SetParent(playerTacticsList);
                 tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
@@ -323,7 +323,7 @@ public partial class UiHandler : MonoBehaviour
             var enemyTactics = enemyUnit.GetCenterOfficer().GetTactics();
             foreach (var tacticName2 in enemyTactics)
             {
-                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
                 tacticListing.gameObject.name = tacticName2;
                 tacticListing.transform.SetParent(enemyTacticsList);
                 tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
@@ -357,7 +357,7 @@ public partial class UiHandler : MonoBehaviour
             var enemyTactics = tacticHandler.GetDefaultTactics();
             foreach (var tacticName2 in enemyTactics)
             {
-                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
                 tacticListing.gameObject.name = tacticName2;
                 tacticListing.transform.SetParent(enemyTacticsList);
                 tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
@@ -407,7 +407,7 @@ public partial class UiHandler : MonoBehaviour
             var enemyTactics = enemyUnit.GetFlank2Officer().GetTactics();
             foreach (var tacticName2 in enemyTactics)
             {
-                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
                 tacticListing.gameObject.name = tacticName2;
                 tacticListing.transform.SetParent(enemyTacticsList);
                 tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
@@ -441,7 +441,7 @@ public partial class UiHandler : MonoBehaviour
             var enemyTactics = tacticHandler.GetDefaultTactics();
             foreach (var tacticName2 in enemyTactics)
             {
-                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
                 tacticListing.gameObject.name = tacticName2;
                 tacticListing.transform.SetParent(enemyTacticsList);
                 tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
@@ -491,7 +491,7 @@ public partial class UiHandler : MonoBehaviour
             var enemyTactics = enemyUnit.GetFlank1Officer().GetTactics();
             foreach (var tacticName2 in enemyTactics)
             {
-                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
                 tacticListing.gameObject.name = tacticName2;
                 tacticListing.transform.SetParent(enemyTacticsList);
                 tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
@@ -525,7 +525,7 @@ public partial class UiHandler : MonoBehaviour
             var enemyTactics = tacticHandler.GetDefaultTactics();
             foreach (var tacticName2 in enemyTactics)
             {
-                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
                 tacticListing.gameObject.name = tacticName2;
                 tacticListing.transform.SetParent(enemyTacticsList);
                 tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;

@@ -37,8 +37,8 @@ public partial class UiHandler : MonoBehaviour
 
 		headerText.text = "Raising troops at " + selectedNode.GetName();
 		headerText.color = currentPlayer.GetPlayerColor();
-		unitSizeSlider.maxValue = (float)selectedNode.GetGarrison();
-		unitSizeSlider.value = (float)selectedNode.GetGarrison();
+		unitSizeSlider.maxValue = selectedNode.GetGarrison();
+		unitSizeSlider.value = selectedNode.GetGarrison();
 		unitSizeSlider.onValueChanged.RemoveAllListeners();
 		unitSizeSlider.onValueChanged.AddListener(delegate(float a){
 			unitSizeIndicator.text = unitSizeSlider.value.ToString();
@@ -49,30 +49,30 @@ public partial class UiHandler : MonoBehaviour
 		raiseTroopsWindow.transform.Find("Flank1").GetComponent<Image>().sprite = missingPortrait;
 		raiseTroopsWindow.transform.Find("Flank2").GetComponent<Image>().sprite = missingPortrait;
 		raiseTroopsWindow.transform.Find("Center").transform.Find("OfficerName").GetComponent<TextMeshProUGUI>().text = "No officer";
-		raiseTroopsWindow.transform.Find("Center").transform.Find("POWValue").GetComponent<TextMeshProUGUI>().text = 0.ToString();
-		raiseTroopsWindow.transform.Find("Center").transform.Find("MAGValue").GetComponent<TextMeshProUGUI>().text = 0.ToString();
-		raiseTroopsWindow.transform.Find("Center").transform.Find("FRIValue").GetComponent<TextMeshProUGUI>().text = 0.ToString();
-		raiseTroopsWindow.transform.Find("Center").transform.Find("LOYValue").GetComponent<TextMeshProUGUI>().text = 0.ToString();
+		raiseTroopsWindow.transform.Find("Center").transform.Find("POWValue").GetComponent<TextMeshProUGUI>().text = "0";
+		raiseTroopsWindow.transform.Find("Center").transform.Find("MAGValue").GetComponent<TextMeshProUGUI>().text = "0";
+		raiseTroopsWindow.transform.Find("Center").transform.Find("FRIValue").GetComponent<TextMeshProUGUI>().text = "0";
+		raiseTroopsWindow.transform.Find("Center").transform.Find("LOYValue").GetComponent<TextMeshProUGUI>().text = "0";
 		raiseTroopsWindow.transform.Find("Flank1").transform.Find("OfficerName").GetComponent<TextMeshProUGUI>().text = "No officer";
-		raiseTroopsWindow.transform.Find("Flank1").transform.Find("POWValue").GetComponent<TextMeshProUGUI>().text = 0.ToString();
-		raiseTroopsWindow.transform.Find("Flank1").transform.Find("MAGValue").GetComponent<TextMeshProUGUI>().text = 0.ToString();
-		raiseTroopsWindow.transform.Find("Flank1").transform.Find("FRIValue").GetComponent<TextMeshProUGUI>().text = 0.ToString();
-		raiseTroopsWindow.transform.Find("Flank1").transform.Find("LOYValue").GetComponent<TextMeshProUGUI>().text = 0.ToString();
+		raiseTroopsWindow.transform.Find("Flank1").transform.Find("POWValue").GetComponent<TextMeshProUGUI>().text = "0";
+		raiseTroopsWindow.transform.Find("Flank1").transform.Find("MAGValue").GetComponent<TextMeshProUGUI>().text = "0";
+		raiseTroopsWindow.transform.Find("Flank1").transform.Find("FRIValue").GetComponent<TextMeshProUGUI>().text = "0";
+		raiseTroopsWindow.transform.Find("Flank1").transform.Find("LOYValue").GetComponent<TextMeshProUGUI>().text = "0";
 		raiseTroopsWindow.transform.Find("Flank2").transform.Find("OfficerName").GetComponent<TextMeshProUGUI>().text = "No officer";
-		raiseTroopsWindow.transform.Find("Flank2").transform.Find("POWValue").GetComponent<TextMeshProUGUI>().text = 0.ToString();
-		raiseTroopsWindow.transform.Find("Flank2").transform.Find("MAGValue").GetComponent<TextMeshProUGUI>().text = 0.ToString();
-		raiseTroopsWindow.transform.Find("Flank2").transform.Find("FRIValue").GetComponent<TextMeshProUGUI>().text = 0.ToString();
-		raiseTroopsWindow.transform.Find("Flank2").transform.Find("LOYValue").GetComponent<TextMeshProUGUI>().text = 0.ToString();
+		raiseTroopsWindow.transform.Find("Flank2").transform.Find("POWValue").GetComponent<TextMeshProUGUI>().text = "0";
+		raiseTroopsWindow.transform.Find("Flank2").transform.Find("MAGValue").GetComponent<TextMeshProUGUI>().text = "0";
+		raiseTroopsWindow.transform.Find("Flank2").transform.Find("FRIValue").GetComponent<TextMeshProUGUI>().text = "0";
+		raiseTroopsWindow.transform.Find("Flank2").transform.Find("LOYValue").GetComponent<TextMeshProUGUI>().text = "0";
 
 		raiseTroopsWindow.transform.Find("Autoform").GetComponent<Button>().onClick.RemoveAllListeners();
 		raiseTroopsWindow.transform.Find("Autoform").GetComponent<Button>().onClick.AddListener(delegate{
 			sfxHandler.PlaySound("click");
-			List<Officer> player1Officers = currentPlayer.GetOfficers();
-			player1Officers.Sort((Officer p1, Officer p2) => (p2.GetFri() + p2.GetMag() + p2.GetPow()).CompareTo(p1.GetFri() + p1.GetMag() + p1.GetPow()));
+			List<Officer> playerOfficers = currentPlayer.GetOfficers();
+			playerOfficers.Sort((Officer p1, Officer p2) => (p2.GetFri() + p2.GetMag() + p2.GetPow()).CompareTo(p1.GetFri() + p1.GetMag() + p1.GetPow()));
 			bool centerOfficerSet = false;
 			bool flankOfficer1Set = false;
 			bool flankOfficer2Set = false;
-			foreach (Officer o in player1Officers) {
+			foreach (Officer o in playerOfficers) {
 				if (o.IsAvailable() && o.isCommanding == false) {
 					if (centerOfficerSet == false) {
 						currentUnit.RemoveCenterOfficer();

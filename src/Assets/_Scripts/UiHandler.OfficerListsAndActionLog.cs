@@ -113,7 +113,6 @@ public partial class UiHandler : MonoBehaviour
         }
         currentCandidates = candidates;
         currentCenterMenu = "recruiting";
-        Player p = gameHandler.GetCurrentPlayer();
         centerWindow.gameObject.SetActive(true);
         officerSelect.gameObject.SetActive(true);
         officerSelectButtons.gameObject.SetActive(true);

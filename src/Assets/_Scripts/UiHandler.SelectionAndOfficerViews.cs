@@ -59,12 +59,12 @@ public partial class UiHandler : MonoBehaviour
         }
         else
         {
-            nodeOwnerName.text = node.GetOwner().GetFactionLeader().GetName().ToString();
+            nodeOwnerName.text = node.GetOwner().GetFactionLeader().GetName();
             nodeOwnerName.color = node.GetOwner().GetPlayerColor();
             if (node.governorId != -1)
             {
                 nodeDetailGovernor.gameObject.SetActive(true);
-                nodeOfficerName.text = "Governor: " + node.GetGovernor().GetName().ToString();
+                nodeOfficerName.text = "Governor: " + node.GetGovernor().GetName();
                 nodeGovernorImage.sprite = node.GetGovernor().GetPortrait();
 
                 nodeFriValue.text = node.GetGovernor().GetFri().ToString();
@@ -150,7 +150,7 @@ public partial class UiHandler : MonoBehaviour
 
         unitName.text = unit.GetOriginNode().GetName() + " Garrison";
         unitName.color = unit.GetOwner().GetPlayerColor();
-        unitOwnerName.text = unit.GetOwner().GetFactionLeader().GetName().ToString();
+        unitOwnerName.text = unit.GetOwner().GetFactionLeader().GetName();
         unitOwnerName.color = unit.GetOwner().GetPlayerColor();
         unitActionPoints.text = "Actions: " + unit.GetActionPoints() + "/" + unit.GetActionPointCap();
         unitOriginNode.text = "Origin: " + unit.GetOriginNode().GetName();
@@ -269,7 +269,7 @@ public partial class UiHandler : MonoBehaviour
             topFactionLeaderImage.sprite = player.GetFactionLeader().GetPortrait();
             topName.text = player.GetFactionLeader().GetName();
             topName.color = player.GetPlayerColor();
-            topGold.text = "Gold: " + player.GetGold().ToString(); ;
+            topGold.text = "Gold: " + player.GetGold().ToString();
             topTurn.text = "Turn " + gameHandler.GetTurn().ToString();
         }
     }
@@ -401,7 +401,6 @@ public partial class UiHandler : MonoBehaviour
             CloseUnitRaisePanel();
         }
 
-        Player player = gameHandler.GetCurrentPlayer();
         currentCenterMenu = "viewing";
 
         if (currentOfficerList.Count == 0)

@@ -319,7 +319,6 @@ public partial class UiHandler : MonoBehaviour
                 foreignFactionId = selectedNode.GetOwnerId();
             }
         }
-        Player currentPlayer = gameHandler.GetCurrentPlayer();
         
         centerWindow.gameObject.SetActive(true);
         officerSelect.gameObject.SetActive(true);

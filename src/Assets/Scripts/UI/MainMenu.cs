@@ -402,31 +402,31 @@ public class MainMenu : MonoBehaviour
         for (int i = 1; i < 10; i++)
         {
             int saveSlotNumber = i;
-            Transform saveButton = saveLoadMenu.GetChild(i);
-            saveButton.transform.Find("SaveButton" + i).GetComponent<Button>().onClick.RemoveAllListeners();
-            saveButton.transform.Find("SaveButton" + i).GetComponent<Button>().onClick.AddListener(delegate
+            Transform saveSlot = saveLoadMenu.GetChild(i);
+            saveSlot.transform.Find("SaveButton" + i).GetComponent<Button>().onClick.RemoveAllListeners();
+            saveSlot.transform.Find("SaveButton" + i).GetComponent<Button>().onClick.AddListener(delegate
             {
                 sfxHandler.PlaySound("click");
                 Load(saveSlotNumber);
             });
-            saveButton.transform.Find("SaveButton" + i).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Load";
+            saveSlot.transform.Find("SaveButton" + i).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Load";
             string displayCharacterName = SaveGame.Load<string>(i + "playerFactionLeader");
             if (displayCharacterName != null)
             {
-                saveButton.transform.Find("CharacterName").GetComponent<TextMeshProUGUI>().text = displayCharacterName;
+                saveSlot.transform.Find("CharacterName").GetComponent<TextMeshProUGUI>().text = displayCharacterName;
             }
             else
             {
-                saveButton.transform.Find("CharacterName").GetComponent<TextMeshProUGUI>().text = "Empty";
+                saveSlot.transform.Find("CharacterName").GetComponent<TextMeshProUGUI>().text = "Empty";
             }
             string displayTurnNumber = SaveGame.Load<string>(i + "currentTurn");
             if (displayTurnNumber != null)
             {
-                saveButton.transform.Find("TurnNumber").GetComponent<TextMeshProUGUI>().text = "Turn " + displayTurnNumber;
+                saveSlot.transform.Find("TurnNumber").GetComponent<TextMeshProUGUI>().text = "Turn " + displayTurnNumber;
             }
             else
             {
-                saveButton.transform.Find("TurnNumber").GetComponent<TextMeshProUGUI>().text = "";
+                saveSlot.transform.Find("TurnNumber").GetComponent<TextMeshProUGUI>().text = "";
             }
         }
     }
