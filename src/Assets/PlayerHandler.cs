@@ -134,8 +134,8 @@ public class PlayerHandler : MonoBehaviour
     public Player CreatePlayerMidGame(Officer factionLeader)
     {
         GameObject playerObject = Instantiate(Player, transform.position, transform.rotation);
-        int playerIdDummy = players.Count - 1;
-        playerObject.GetComponent<Player>().SetId(playerIdDummy);
+        int playerId = players.Count - 1;
+        playerObject.GetComponent<Player>().SetId(playerId);
         playerObject.GetComponent<Player>().SetFactionLeader(factionLeader);
         Color32 color;
 
@@ -148,8 +148,8 @@ public class PlayerHandler : MonoBehaviour
             color = new Color32((byte)Random.Range(0, 255), (byte)Random.Range(0, 255), (byte)Random.Range(0, 255), 255);
         }
         playerObject.GetComponent<Player>().SetPlayerColor(color);
-        players[playerIdDummy] = playerObject.GetComponent<Player>();
-        playerColors[playerIdDummy] = color;
+        players[playerId] = playerObject.GetComponent<Player>();
+        playerColors[playerId] = color;
 
         return playerObject.GetComponent<Player>();
     }

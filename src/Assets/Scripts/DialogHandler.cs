@@ -225,8 +225,7 @@ public class DialogHandler : MonoBehaviour
 
     private string ColorToHex(Color32 color)
     {
-        string hex = "#" + color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
-        return hex;
+        return "#" + color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
     }
     private string PrintName(Officer officer)
     {

@@ -57,13 +57,13 @@ public class OfficerHandler : MonoBehaviour
 			}
 		}
 		//read officer data from character data file
-		StreamReader playerData = new StreamReader(Application.streamingAssetsPath + "/CharacterData.txt", Encoding.Default);
-		using (playerData)
+		StreamReader characterData = new StreamReader(Application.streamingAssetsPath + "/CharacterData.txt", Encoding.Default);
+		using (characterData)
 		{
 			string fileLine;
 			do
 			{
-				fileLine = playerData.ReadLine();
+				fileLine = characterData.ReadLine();
 				if(fileLine != null)
 				{
 				string[] entries = fileLine.Split(';');
@@ -75,7 +75,7 @@ public class OfficerHandler : MonoBehaviour
 
 			}
 			while (fileLine != null);
-			playerData.Close();
+			characterData.Close();
 		}
 		StreamReader traits = new StreamReader(Application.streamingAssetsPath + "/CharacterTraits.txt", Encoding.Default);
 		using (traits)
@@ -154,7 +154,7 @@ public class OfficerHandler : MonoBehaviour
 	{
 		if (officersByName.ContainsKey(officerName))
 		{
-			return officersByName[officerName] as Officer;
+			return officersByName[officerName];
 		}
 		Debug.Log("officersByName does not contain" + officerName);
 		return null;

@@ -177,18 +177,18 @@ public class Player : MonoBehaviour
 	/// <summary>
 	/// Method to remove officers from a player's <c>officers</c> list.
 	/// </summary>
-	/// <param name="newOfficer">Officer to remove from the list.</param>
-	public void RemoveOfficer(Officer newOfficer)
+	/// <param name="officer">Officer to remove from the list.</param>
+	public void RemoveOfficer(Officer officer)
 	{
 		//remove the officer from whatever post they have
-		if(newOfficer != null)
+		if(officer != null)
 		{
-			if(newOfficer.isCommanding && newOfficer.GetCommandedUnit() != null)
+			if(officer.isCommanding && officer.GetCommandedUnit() != null)
 			{
-				newOfficer.GetCommandedUnit().RemoveOfficerFromUnit(newOfficer);
+				officer.GetCommandedUnit().RemoveOfficerFromUnit(officer);
 			}
 		}
-		officers.Remove(newOfficer);
+		officers.Remove(officer);
 		if(isHuman)
 		{
 			uiHandler.UpdateIncome();

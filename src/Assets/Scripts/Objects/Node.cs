@@ -361,14 +361,11 @@ public class Node : MonoBehaviour
             SetGovernor(null);
         }
 
-        float friendship = 0;
         float magic = 0;
         List<string> traits = new();
 
         if (governor != null)
         {
-            friendship = governor.GetFri();
-            float power = governor.GetPow();
             magic = governor.GetMag();
             traits = governor.GetTraits();
         }
@@ -399,7 +396,6 @@ public class Node : MonoBehaviour
         if (governor != null)
         {
             friendship = governor.GetFri();
-            governor.GetPow();
             magic = governor.GetMag();
 
             governor.AddXp("fri", 5);

@@ -19,8 +19,6 @@ public class Unit : MonoBehaviour
     public SpriteRenderer flankPortrait1;
     public SpriteRenderer flankPortrait2;
 
-    // Updated vars
-
     public int size;
     public int centerAttackBonus;
     public int centerDefenceBonus;
@@ -33,7 +31,6 @@ public class Unit : MonoBehaviour
     public bool raised;
     private string unitName = "Unit name";
 
-    // Previous vars
     public int centerOfficer = -1;
     public int flankOfficer1 = -1;
     public int flankOfficer2 = -1;
@@ -50,8 +47,6 @@ public class Unit : MonoBehaviour
     private SpriteRenderer unitSprite;
 
     public int AIGoal = -1;
-
-    // END VAR SECTION
 
     private void Awake()
     {
