@@ -64,12 +64,12 @@ public partial class UiHandler : MonoBehaviour
             }
             
             var playerTactics = playerUnit.GetCenterOfficer().GetTactics();
-            foreach (var tacticName2 in playerTactics)
+            foreach (var tactic in playerTactics)
             {
                 GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-                tacticListing.gameObject.name = tacticName2;
+                tacticListing.gameObject.name = tactic;
                 tacticListing.transform.SetParent(playerTacticsList);
-                tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
+                tacticListing.GetComponent<TextMeshProUGUI>().text = tactic;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     sfxHandler.PlaySound("click");
@@ -98,12 +98,12 @@ public partial class UiHandler : MonoBehaviour
             }
             
             var playerTactics = tacticHandler.GetDefaultTactics();
-            foreach (var tacticName2 in playerTactics)
+            foreach (var tactic in playerTactics)
             {
                 GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-                tacticListing.gameObject.name = tacticName2;
+                tacticListing.gameObject.name = tactic;
                 tacticListing.transform.SetParent(playerTacticsList);
-                tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
+                tacticListing.GetComponent<TextMeshProUGUI>().text = tactic;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     sfxHandler.PlaySound("click");
@@ -125,22 +125,22 @@ public partial class UiHandler : MonoBehaviour
         // if you have an officer on your left flank
         if (playerUnit.GetFlank1Officer() != null)
         {
-            var center = prebattle.transform.Find("LeftFlank").transform;
-            center.transform.Find("PlayerOfficer").GetComponent<Image>().sprite =
+            var flank = prebattle.transform.Find("LeftFlank").transform;
+            flank.transform.Find("PlayerOfficer").GetComponent<Image>().sprite =
                 playerUnit.GetFlank1Officer().GetPortrait();
-            center.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().text =
+            flank.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().text =
                 playerUnit.GetFlank1Officer().GetName();
-            center.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().color =
+            flank.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().color =
                 playerUnit.GetOwner().GetPlayerColor();
             
-            var tacticName = center.transform.Find("SelectedTacticName").GetComponent<TextMeshProUGUI>();
-            var tacticDesc = center.transform.Find("SelectedTacticDesc").GetComponent<TextMeshProUGUI>();
+            var tacticName = flank.transform.Find("SelectedTacticName").GetComponent<TextMeshProUGUI>();
+            var tacticDesc = flank.transform.Find("SelectedTacticDesc").GetComponent<TextMeshProUGUI>();
             tacticName.text = "Select a tactic";
             tacticName.color = playerUnit.GetOwner().GetPlayerColor();
             tacticDesc.text = "";
 
-            var playerTacticsList = center.transform.GetChild(0).GetChild(0).GetChild(0).transform;
-            var opponentTacticsList = center.transform.GetChild(1).GetChild(0).GetChild(0).transform;
+            var playerTacticsList = flank.transform.GetChild(0).GetChild(0).GetChild(0).transform;
+            var opponentTacticsList = flank.transform.GetChild(1).GetChild(0).GetChild(0).transform;
             
             foreach (Transform child in playerTacticsList)
             {
@@ -148,12 +148,12 @@ public partial class UiHandler : MonoBehaviour
             }
             
             var playerTactics = playerUnit.GetFlank1Officer().GetTactics();
-            foreach (var tacticName2 in playerTactics)
+            foreach (var tactic in playerTactics)
             {
                 GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-                tacticListing.gameObject.name = tacticName2;
+                tacticListing.gameObject.name = tactic;
                 tacticListing.transform.SetParent(playerTacticsList);
-                tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
+                tacticListing.GetComponent<TextMeshProUGUI>().text = tactic;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     sfxHandler.PlaySound("click");
@@ -166,15 +166,15 @@ public partial class UiHandler : MonoBehaviour
         }
         else
         {
-            var center = prebattle.transform.Find("LeftFlank").transform;
-            var tacticName = center.transform.Find("SelectedTacticName").GetComponent<TextMeshProUGUI>();
-            var tacticDesc = center.transform.Find("SelectedTacticDesc").GetComponent<TextMeshProUGUI>();
+            var flank = prebattle.transform.Find("LeftFlank").transform;
+            var tacticName = flank.transform.Find("SelectedTacticName").GetComponent<TextMeshProUGUI>();
+            var tacticDesc = flank.transform.Find("SelectedTacticDesc").GetComponent<TextMeshProUGUI>();
             tacticName.text = "Select a tactic";
             tacticName.color = playerUnit.GetOwner().GetPlayerColor();
             tacticDesc.text = "";
             
-            var playerTacticsList = center.transform.GetChild(0).GetChild(0).GetChild(0).transform;
-            var opponentTacticsList = center.transform.GetChild(1).GetChild(0).GetChild(0).transform;
+            var playerTacticsList = flank.transform.GetChild(0).GetChild(0).GetChild(0).transform;
+            var opponentTacticsList = flank.transform.GetChild(1).GetChild(0).GetChild(0).transform;
             
             foreach (Transform child in playerTacticsList)
             {
@@ -182,12 +182,12 @@ public partial class UiHandler : MonoBehaviour
             }
             
             var playerTactics = tacticHandler.GetDefaultTactics();
-            foreach (var tacticName2 in playerTactics)
+            foreach (var tactic in playerTactics)
             {
                 GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-                tacticListing.gameObject.name = tacticName2;
+                tacticListing.gameObject.name = tactic;
                 tacticListing.transform.SetParent(playerTacticsList);
-                tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
+                tacticListing.GetComponent<TextMeshProUGUI>().text = tactic;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     sfxHandler.PlaySound("click");
@@ -198,46 +198,46 @@ public partial class UiHandler : MonoBehaviour
                 tacticListing.transform.localScale = new Vector3(1, 1, 1);
             }
             
-            center.transform.Find("PlayerOfficer").GetComponent<Image>().sprite =
+            flank.transform.Find("PlayerOfficer").GetComponent<Image>().sprite =
                 missingPortrait;
-            center.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().text =
+            flank.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().text =
                 "No Commander";
-            center.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().color =
+            flank.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().color =
                 playerUnit.GetOwner().GetPlayerColor();
         }
         
         // if you have an officer on your right flank
         if (playerUnit.GetFlank2Officer() != null)
         {
-            var center = prebattle.transform.Find("RightFlank").transform;
-            center.transform.Find("PlayerOfficer").GetComponent<Image>().sprite =
+            var flank = prebattle.transform.Find("RightFlank").transform;
+            flank.transform.Find("PlayerOfficer").GetComponent<Image>().sprite =
                 playerUnit.GetFlank2Officer().GetPortrait();
-            center.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().text =
+            flank.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().text =
                 playerUnit.GetFlank2Officer().GetName();
-            center.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().color =
+            flank.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().color =
                 playerUnit.GetOwner().GetPlayerColor();
             
-            var tacticName = center.transform.Find("SelectedTacticName").GetComponent<TextMeshProUGUI>();
-            var tacticDesc = center.transform.Find("SelectedTacticDesc").GetComponent<TextMeshProUGUI>();
+            var tacticName = flank.transform.Find("SelectedTacticName").GetComponent<TextMeshProUGUI>();
+            var tacticDesc = flank.transform.Find("SelectedTacticDesc").GetComponent<TextMeshProUGUI>();
             tacticName.text = "Select a tactic";
             tacticName.color = playerUnit.GetOwner().GetPlayerColor();
             tacticDesc.text = "";
 
-            var opponentTacticsList = center.transform.GetChild(1).GetChild(0).GetChild(0).transform;
+            var opponentTacticsList = flank.transform.GetChild(1).GetChild(0).GetChild(0).transform;
             
-            var playerTacticsList = center.transform.GetChild(0).GetChild(0).GetChild(0).transform;
+            var playerTacticsList = flank.transform.GetChild(0).GetChild(0).GetChild(0).transform;
             foreach (Transform child in playerTacticsList)
             {
                 Destroy(child.gameObject);
             }
             
             var playerTactics = playerUnit.GetFlank2Officer().GetTactics();
-            foreach (var tacticName2 in playerTactics)
+            foreach (var tactic in playerTactics)
             {
                 GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-                tacticListing.gameObject.name = tacticName2;
+                tacticListing.gameObject.name = tactic;
                 tacticListing.transform.SetParent(playerTacticsList);
-                tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
+                tacticListing.GetComponent<TextMeshProUGUI>().text = tactic;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     sfxHandler.PlaySound("click");
@@ -251,15 +251,15 @@ public partial class UiHandler : MonoBehaviour
         }
         else
         {
-            var center = prebattle.transform.Find("RightFlank").transform;
-            var tacticName = center.transform.Find("SelectedTacticName").GetComponent<TextMeshProUGUI>();
-            var tacticDesc = center.transform.Find("SelectedTacticDesc").GetComponent<TextMeshProUGUI>();
+            var flank = prebattle.transform.Find("RightFlank").transform;
+            var tacticName = flank.transform.Find("SelectedTacticName").GetComponent<TextMeshProUGUI>();
+            var tacticDesc = flank.transform.Find("SelectedTacticDesc").GetComponent<TextMeshProUGUI>();
             tacticName.text = "Select a tactic";
             tacticName.color = playerUnit.GetOwner().GetPlayerColor();
             tacticDesc.text = "";
             
-            var playerTacticsList = center.transform.GetChild(0).GetChild(0).GetChild(0).transform;
-            var opponentTacticsList = center.transform.GetChild(1).GetChild(0).GetChild(0).transform;
+            var playerTacticsList = flank.transform.GetChild(0).GetChild(0).GetChild(0).transform;
+            var opponentTacticsList = flank.transform.GetChild(1).GetChild(0).GetChild(0).transform;
             
             foreach (Transform child in playerTacticsList)
             {
@@ -267,12 +267,12 @@ public partial class UiHandler : MonoBehaviour
             }
             
             var playerTactics = tacticHandler.GetDefaultTactics();
-            foreach (var tacticName2 in playerTactics)
+            foreach (var tactic in playerTactics)
             {
                 GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-                tacticListing.gameObject.name = tacticName2;
+                tacticListing.gameObject.name = tactic;
                 tacticListing.transform.SetParent(playerTacticsList);
-                tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
+                tacticListing.GetComponent<TextMeshProUGUI>().text = tactic;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     sfxHandler.PlaySound("click");
@@ -283,11 +283,11 @@ public partial class UiHandler : MonoBehaviour
                 tacticListing.transform.localScale = new Vector3(1, 1, 1);
             }
             
-            center.transform.Find("PlayerOfficer").GetComponent<Image>().sprite =
+            flank.transform.Find("PlayerOfficer").GetComponent<Image>().sprite =
                 missingPortrait;
-            center.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().text =
+            flank.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().text =
                 "No Commander";
-            center.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().color =
+            flank.transform.Find("AttackerOfficerName").GetComponent<TextMeshProUGUI>().color =
                 playerUnit.GetOwner().GetPlayerColor();
         }
 
@@ -321,12 +321,12 @@ public partial class UiHandler : MonoBehaviour
             }
             
             var enemyTactics = enemyUnit.GetCenterOfficer().GetTactics();
-            foreach (var tacticName2 in enemyTactics)
+            foreach (var tactic in enemyTactics)
             {
                 GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-                tacticListing.gameObject.name = tacticName2;
+                tacticListing.gameObject.name = tactic;
                 tacticListing.transform.SetParent(enemyTacticsList);
-                tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
+                tacticListing.GetComponent<TextMeshProUGUI>().text = tactic;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     sfxHandler.PlaySound("click");
@@ -355,12 +355,12 @@ public partial class UiHandler : MonoBehaviour
             }
             
             var enemyTactics = tacticHandler.GetDefaultTactics();
-            foreach (var tacticName2 in enemyTactics)
+            foreach (var tactic in enemyTactics)
             {
                 GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-                tacticListing.gameObject.name = tacticName2;
+                tacticListing.gameObject.name = tactic;
                 tacticListing.transform.SetParent(enemyTacticsList);
-                tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
+                tacticListing.GetComponent<TextMeshProUGUI>().text = tactic;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     sfxHandler.PlaySound("click");
@@ -382,22 +382,22 @@ public partial class UiHandler : MonoBehaviour
         // if the enemy has an officer facing your left flank
         if (enemyUnit.GetFlank2Officer() != null)
         {
-            var center = prebattle.transform.Find("LeftFlank").transform;
-            center.transform.Find("DefenderOfficer").GetComponent<Image>().sprite =
+            var flank = prebattle.transform.Find("LeftFlank").transform;
+            flank.transform.Find("DefenderOfficer").GetComponent<Image>().sprite =
                 enemyUnit.GetFlank2Officer().GetPortrait();
-            center.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().text =
+            flank.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().text =
                 enemyUnit.GetFlank2Officer().GetName();
-            center.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().color =
+            flank.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().color =
                 enemyUnit.GetOwner().GetPlayerColor();
             
-            var tacticName = center.transform.Find("EnemyTactic").GetComponent<TextMeshProUGUI>();
-            var tacticDesc = center.transform.Find("EnemyTacticDesc").GetComponent<TextMeshProUGUI>();
+            var tacticName = flank.transform.Find("EnemyTactic").GetComponent<TextMeshProUGUI>();
+            var tacticDesc = flank.transform.Find("EnemyTacticDesc").GetComponent<TextMeshProUGUI>();
             tacticName.text = "Unknown tactic";
             tacticName.color = enemyUnit.GetOwner().GetPlayerColor();
             tacticDesc.text = "Select tactic from list to preview";
             
-            var enemyTacticsList = center.transform.GetChild(1).GetChild(0).GetChild(0).transform;
-            var opponentTacticsList = center.transform.GetChild(0).GetChild(0).GetChild(0).transform;
+            var enemyTacticsList = flank.transform.GetChild(1).GetChild(0).GetChild(0).transform;
+            var opponentTacticsList = flank.transform.GetChild(0).GetChild(0).GetChild(0).transform;
 
             foreach (Transform child in enemyTacticsList)
             {
@@ -405,12 +405,12 @@ public partial class UiHandler : MonoBehaviour
             }
             
             var enemyTactics = enemyUnit.GetFlank2Officer().GetTactics();
-            foreach (var tacticName2 in enemyTactics)
+            foreach (var tactic in enemyTactics)
             {
                 GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-                tacticListing.gameObject.name = tacticName2;
+                tacticListing.gameObject.name = tactic;
                 tacticListing.transform.SetParent(enemyTacticsList);
-                tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
+                tacticListing.GetComponent<TextMeshProUGUI>().text = tactic;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     sfxHandler.PlaySound("click");
@@ -423,15 +423,15 @@ public partial class UiHandler : MonoBehaviour
         }
         else
         {
-            var center = prebattle.transform.Find("LeftFlank").transform;
-            var tacticName = center.transform.Find("EnemyTactic").GetComponent<TextMeshProUGUI>();
-            var tacticDesc = center.transform.Find("EnemyTacticDesc").GetComponent<TextMeshProUGUI>();
+            var flank = prebattle.transform.Find("LeftFlank").transform;
+            var tacticName = flank.transform.Find("EnemyTactic").GetComponent<TextMeshProUGUI>();
+            var tacticDesc = flank.transform.Find("EnemyTacticDesc").GetComponent<TextMeshProUGUI>();
             tacticName.text = "Unknown tactic";
             tacticName.color = enemyUnit.GetOwner().GetPlayerColor();
             tacticDesc.text = "Select tactic from list to preview";
             
-            var enemyTacticsList = center.transform.GetChild(1).GetChild(0).GetChild(0).transform;
-            var opponentTacticsList = center.transform.GetChild(0).GetChild(0).GetChild(0).transform;
+            var enemyTacticsList = flank.transform.GetChild(1).GetChild(0).GetChild(0).transform;
+            var opponentTacticsList = flank.transform.GetChild(0).GetChild(0).GetChild(0).transform;
             
             foreach (Transform child in enemyTacticsList)
             {
@@ -439,12 +439,12 @@ public partial class UiHandler : MonoBehaviour
             }
             
             var enemyTactics = tacticHandler.GetDefaultTactics();
-            foreach (var tacticName2 in enemyTactics)
+            foreach (var tactic in enemyTactics)
             {
                 GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-                tacticListing.gameObject.name = tacticName2;
+                tacticListing.gameObject.name = tactic;
                 tacticListing.transform.SetParent(enemyTacticsList);
-                tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
+                tacticListing.GetComponent<TextMeshProUGUI>().text = tactic;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     sfxHandler.PlaySound("click");
@@ -455,33 +455,33 @@ public partial class UiHandler : MonoBehaviour
                 tacticListing.transform.localScale = new Vector3(1, 1, 1);
             }
             
-            center.transform.Find("DefenderOfficer").GetComponent<Image>().sprite =
+            flank.transform.Find("DefenderOfficer").GetComponent<Image>().sprite =
                 missingPortrait;
-            center.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().text =
+            flank.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().text =
                 "No Commander";
-            center.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().color =
+            flank.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().color =
                 enemyUnit.GetOwner().GetPlayerColor();
         }
 
         // if the enemy has an officer facing your right flank
         if (enemyUnit.GetFlank1Officer() != null)
         {
-            var center = prebattle.transform.Find("RightFlank").transform;
-            center.transform.Find("DefenderOfficer").GetComponent<Image>().sprite =
+            var flank = prebattle.transform.Find("RightFlank").transform;
+            flank.transform.Find("DefenderOfficer").GetComponent<Image>().sprite =
                 enemyUnit.GetFlank1Officer().GetPortrait();
-            center.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().text =
+            flank.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().text =
                 enemyUnit.GetFlank1Officer().GetName();
-            center.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().color =
+            flank.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().color =
                 enemyUnit.GetOwner().GetPlayerColor();
             
-            var tacticName = center.transform.Find("EnemyTactic").GetComponent<TextMeshProUGUI>();
-            var tacticDesc = center.transform.Find("EnemyTacticDesc").GetComponent<TextMeshProUGUI>();
+            var tacticName = flank.transform.Find("EnemyTactic").GetComponent<TextMeshProUGUI>();
+            var tacticDesc = flank.transform.Find("EnemyTacticDesc").GetComponent<TextMeshProUGUI>();
             tacticName.text = "Unknown tactic";
             tacticName.color = enemyUnit.GetOwner().GetPlayerColor();
             tacticDesc.text = "Select tactic from list to preview";
             
-            var enemyTacticsList = center.transform.GetChild(1).GetChild(0).GetChild(0).transform;
-            var opponentTacticsList = center.transform.GetChild(0).GetChild(0).GetChild(0).transform;
+            var enemyTacticsList = flank.transform.GetChild(1).GetChild(0).GetChild(0).transform;
+            var opponentTacticsList = flank.transform.GetChild(0).GetChild(0).GetChild(0).transform;
             
             foreach (Transform child in enemyTacticsList)
             {
@@ -489,12 +489,12 @@ public partial class UiHandler : MonoBehaviour
             }
             
             var enemyTactics = enemyUnit.GetFlank1Officer().GetTactics();
-            foreach (var tacticName2 in enemyTactics)
+            foreach (var tactic in enemyTactics)
             {
                 GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-                tacticListing.gameObject.name = tacticName2;
+                tacticListing.gameObject.name = tactic;
                 tacticListing.transform.SetParent(enemyTacticsList);
-                tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
+                tacticListing.GetComponent<TextMeshProUGUI>().text = tactic;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     sfxHandler.PlaySound("click");
@@ -507,15 +507,15 @@ public partial class UiHandler : MonoBehaviour
         }
         else
         {
-            var center = prebattle.transform.Find("RightFlank").transform;
-            var tacticName = center.transform.Find("EnemyTactic").GetComponent<TextMeshProUGUI>();
-            var tacticDesc = center.transform.Find("EnemyTacticDesc").GetComponent<TextMeshProUGUI>();
+            var flank = prebattle.transform.Find("RightFlank").transform;
+            var tacticName = flank.transform.Find("EnemyTactic").GetComponent<TextMeshProUGUI>();
+            var tacticDesc = flank.transform.Find("EnemyTacticDesc").GetComponent<TextMeshProUGUI>();
             tacticName.text = "Unknown tactic";
             tacticName.color = enemyUnit.GetOwner().GetPlayerColor();
             tacticDesc.text = "Select tactic from list to preview";
             
-            var enemyTacticsList = center.transform.GetChild(1).GetChild(0).GetChild(0).transform;
-            var opponentTacticsList = center.transform.GetChild(0).GetChild(0).GetChild(0).transform;
+            var enemyTacticsList = flank.transform.GetChild(1).GetChild(0).GetChild(0).transform;
+            var opponentTacticsList = flank.transform.GetChild(0).GetChild(0).GetChild(0).transform;
             
             foreach (Transform child in enemyTacticsList)
             {
@@ -523,12 +523,12 @@ public partial class UiHandler : MonoBehaviour
             }
             
             var enemyTactics = tacticHandler.GetDefaultTactics();
-            foreach (var tacticName2 in enemyTactics)
+            foreach (var tactic in enemyTactics)
             {
                 GameObject tacticListing = Instantiate(FriendListing, new Vector3(0, 0, 0), Quaternion.identity);
-                tacticListing.gameObject.name = tacticName2;
+                tacticListing.gameObject.name = tactic;
                 tacticListing.transform.SetParent(enemyTacticsList);
-                tacticListing.GetComponent<TextMeshProUGUI>().text = tacticName2;
+                tacticListing.GetComponent<TextMeshProUGUI>().text = tactic;
                 tacticListing.transform.Find("Button").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     sfxHandler.PlaySound("click");
@@ -539,11 +539,11 @@ public partial class UiHandler : MonoBehaviour
                 tacticListing.transform.localScale = new Vector3(1, 1, 1);
             }
             
-            center.transform.Find("DefenderOfficer").GetComponent<Image>().sprite =
+            flank.transform.Find("DefenderOfficer").GetComponent<Image>().sprite =
                 missingPortrait;
-            center.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().text =
+            flank.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().text =
                 "No Commander";
-            center.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().color =
+            flank.transform.Find("DefenderOfficerName").GetComponent<TextMeshProUGUI>().color =
                 enemyUnit.GetOwner().GetPlayerColor();
         }
 

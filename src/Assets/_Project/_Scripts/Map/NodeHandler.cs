@@ -215,9 +215,9 @@ public class NodeHandler : MonoBehaviour
         {
             // Initialize the dictionary from the GameObject tag instead
             nodes = new Dictionary<int, GameObject>();
-            GameObject[] GONodes = GameObject.FindGameObjectsWithTag("Node");
+            GameObject[] nodeObjects = GameObject.FindGameObjectsWithTag("Node");
 
-            foreach (var nd in GONodes)
+            foreach (var nd in nodeObjects)
             {
                 var nodeId = nd.GetComponent<Node>().GetId();
                 nodes[nodeId] = nd;
