@@ -169,13 +169,13 @@ public partial class UiHandler : MonoBehaviour
         saveLoadMenu.gameObject.SetActive(true);
         for (int i = 1; i < 10; i++)
         {
-            int slotNumber = i;
+            int saveSlotNumber = i;
             Transform saveSlot = saveLoadMenu.GetChild(i);
             saveSlot.transform.Find("SaveButton" + i.ToString()).GetComponent<Button>().onClick.RemoveAllListeners();
             saveSlot.transform.Find("SaveButton" + i.ToString()).GetComponent<Button>().onClick.AddListener(delegate
             {
                 sfxHandler.PlaySound("click");
-                Load(slotNumber);
+                Load(saveSlotNumber);
             });
             saveSlot.transform.Find("SaveButton" + i.ToString()).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Load";
             string name = SaveGame.Load<string>(i.ToString() + "playerFactionLeader");
@@ -206,13 +206,13 @@ public partial class UiHandler : MonoBehaviour
         saveLoadMenu.gameObject.SetActive(true);
         for (int i = 1; i < 10; i++)
         {
-            int slotNumber = i;
+            int saveSlotNumber = i;
             Transform saveSlot = saveLoadMenu.GetChild(i);
             saveSlot.transform.Find("SaveButton" + i.ToString()).GetComponent<Button>().onClick.RemoveAllListeners();
             saveSlot.transform.Find("SaveButton" + i.ToString()).GetComponent<Button>().onClick.AddListener(delegate
             {
                 sfxHandler.PlaySound("click");
-                Save(slotNumber);
+                Save(saveSlotNumber);
                 OpenSaveMenu();
             });
             saveSlot.transform.Find("SaveButton" + i.ToString()).GetChild(0).GetComponent<TextMeshProUGUI>().text = "Save";
