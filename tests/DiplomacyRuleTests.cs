@@ -106,6 +106,14 @@ public class DiplomacyRuleTests
         Answered(9, 0, armor.GetOfficerId());
         Assert.Contains(armor, Faction(4).GetOfficers());
         Assert.DoesNotContain(armor, Faction(5).GetOfficers());
+
+        // a faction raised by a revolt before the answer leaves the officer named in the proposal
+        Diplomacy.MakeProposal(4, 5, 7, armor.GetOfficerId());
+        Diplomacy.AddPlayer(13);
+        while (!Diplomacy.ProcessProposal())
+        {
+        }
+        Assert.Contains(armor, Faction(5).GetOfficers());
     }
 
     [Fact]

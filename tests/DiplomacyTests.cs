@@ -64,6 +64,12 @@ public class DiplomacyTests
         Assert.Contains("Ceasefire12Turns", hostile);
         Assert.DoesNotContain("Ceasefire24Turns", hostile);
         Assert.DoesNotContain("CeasefirePerm", hostile);
+        Assert.True(session.Visible(Window + "Offers/CeasefireHeader"));
+        Diplomacy.relationDict[3][7] = -40;
+        Assert.DoesNotContain("Ceasefire12Turns", session.Do("click " + Window + "Factions/7/Button", "show " + Window + "Offers"));
+        Assert.False(session.Visible(Window + "Offers/CeasefireHeader"));
+        Session.Ceasefire(3, 7, 999);
+        Assert.False(session.Visible(Window + "Offers/AllyButtons/IntegrateHeader"));
     }
 
     [Fact]

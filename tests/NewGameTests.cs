@@ -25,6 +25,15 @@ public class NewGameTests
             Assert.Contains(home.GetGovernor(), game.players[faction].GetOfficers());
         }
         Assert.True(game.backgroundMap.gameObject.activeSelf);
+
+        // with no land and no officer to pay, the income is neither a gain nor a loss
+        Player celestia = game.players[3];
+        foreach (Officer officer in celestia.GetOfficers().Where(officer => officer != celestia.GetFactionLeader()).ToList())
+        {
+            celestia.RemoveOfficer(officer);
+        }
+        game.GetNodeDict()[3].GetComponent<Node>().SetOwner(game.players[4]);
+        Assert.Contains("Income: <#ffffff>0</color>", session.Do("show Canvas/TopBar"));
     }
 
     [Fact]

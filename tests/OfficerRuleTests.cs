@@ -22,6 +22,9 @@ public class OfficerRuleTests
         Officer sunset = Named("Sunset Shimmer");
         sunset.AddXp("fri", 10);
         Assert.Equal(11, sunset.friXp);
+        sunset.AddXp("fri", sunset.friXpCap - 12);
+        Assert.Equal(71, sunset.GetFri());
+        Assert.Equal(0, sunset.friXp);
     }
 
     [Fact]
@@ -30,6 +33,8 @@ public class OfficerRuleTests
         Session.LeaderGame();
         Officer armor = Named("Shining Armor");
         Assert.DoesNotContain("Adept Commander", armor.GetTraits());
+        Assert.Contains("Adept Mage", Named("Twilight Sparkle").GetTraits());
+        Assert.DoesNotContain("Expert Mage", Named("Twilight Sparkle").GetTraits());
 
         armor.AddXp("pow", armor.powXpCap);
         Assert.Contains("Adept Commander", armor.GetTraits());

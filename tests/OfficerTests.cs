@@ -177,6 +177,23 @@ public class OfficerTests
         OpenDetails(session, "Rarity");
         Assert.False(session.Visible(Details + "VisitButton"));
 
+        // the friendship story that goes to the park ends with the park's farewell alone
+        bool walked = false;
+        for (int seed = 0; seed < 200 && !walked; seed++)
+        {
+            Session.Game.uiHandler.ResetOfficerVisits();
+            UnityEngine.Random.InitState(seed);
+            OpenDetails(session, "Fluttershy");
+            if (session.Do("click " + Details + "VisitButton", "show " + Details + "DialogBox").Contains("LeftButton/Label: Park"))
+            {
+                string walk = session.Do("click " + Details + "DialogBox/LeftButton", "show " + Details + "DialogBox");
+                Assert.Contains("That was great!", walk);
+                Assert.DoesNotContain("interesting books", walk);
+                walked = true;
+            }
+        }
+        Assert.True(walked);
+
         // a neutral may ask to join at the end of a story: the stories are drawn at random; a friend who
         // is not an officer makes a friend's story a generic one
         Named("Fluttershy").friends.Add("Nobody");

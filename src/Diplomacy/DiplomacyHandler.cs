@@ -27,7 +27,6 @@ public class DiplomacyHandler : MonoBehaviour
                 relationDict[newPlayerId][i] = 0;
                 ceasefireDict[i][newPlayerId] = 0;
                 ceasefireDict[newPlayerId][i] = 0;
-                demandedOfficerDict[i] = new Dictionary<int, int>();
                 demandedOfficerDict[i][newPlayerId] = -1;
                 demandedOfficerDict[newPlayerId][i] = -1;
             }

@@ -333,8 +333,8 @@ public class DialogHandler : MonoBehaviour
                             XpGain(playerCharacter, "MAG", conversationPartner.GetMag() / 5);
                             XpGain(conversationPartner, "FRI", playerCharacter.GetFri() / 4);
                             XpGain(conversationPartner, "MAG", playerCharacter.GetMag() / 5);
+                            uiHandler.SendDialogMessage(PrintName(conversationPartner) + ": That was fun! I found so many interesting books.", Color.white);
                         }
-                        uiHandler.SendDialogMessage(PrintName(conversationPartner) + ": That was fun! I found so many interesting books.", Color.white);
 
                         FriendshipGain(playerCharacter, conversationPartner, 20);
                         break;

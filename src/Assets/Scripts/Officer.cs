@@ -129,9 +129,10 @@ public class Officer : MonoBehaviour
 	/// </summary>
 	/// <param name="type">The type of XP as a string</param>
 	/// <param name="amount">Amount of XP to add</param>
-	public void AddXp(string type, int amount)
+	/// <param name="bookwormBonus">Whether a Bookworm gains 1 more; not for XP carried over a level-up</param>
+	public void AddXp(string type, int amount, bool bookwormBonus = true)
 	{
-		if(HasTrait("Bookworm"))
+		if(bookwormBonus && HasTrait("Bookworm"))
 		{
 			amount++;
 		}
@@ -147,7 +148,7 @@ public class Officer : MonoBehaviour
 					int xpOver = powXp - powXpCap;
 					powXp = 0;
 					powXpCap = 30 + (5 * power);
-					AddXp("pow",xpOver);
+					AddXp("pow",xpOver,false);
 				}
 				break;
 			case "Fri":
@@ -160,7 +161,7 @@ public class Officer : MonoBehaviour
 					int xpOver = friXp - friXpCap;
 					friXp = 0;
 					friXpCap = 30 + (5 * friendship);
-					AddXp("fri",xpOver);
+					AddXp("fri",xpOver,false);
 				}
 				break;
 			case "Mag":
@@ -173,7 +174,7 @@ public class Officer : MonoBehaviour
 					int xpOver = magXp - magXpCap;
 					magXp = 0;
 					magXpCap = 30 + (5 * magic);
-					AddXp("mag",xpOver);
+					AddXp("mag",xpOver,false);
 				}
 				break;
 		}
@@ -291,14 +292,14 @@ public class Officer : MonoBehaviour
 	/// </summary>
 	private void AddStartingTraits()
 	{
-		if(power > 75 && power < 90)
+		if(power > 75 && power < 95)
 		{
 			if(!traits.Contains("Adept Commander") && !traits.Contains("Expert Commander"))
 			{
 				AddTrait("Adept Commander");
 			}
 		}
-		else if(power >= 90 && !traits.Contains("Expert Commander"))
+		else if(power >= 95 && !traits.Contains("Expert Commander"))
 		{
 			if(traits.Contains("Adept Commander"))
 			{
@@ -321,14 +322,14 @@ public class Officer : MonoBehaviour
 			}
 			AddTrait("Examplary Leader");
 		}
-		if(magic > 75 && magic < 90)
+		if(magic > 75 && magic < 95)
 		{
 			if(!traits.Contains("Adept Mage") && !traits.Contains("Expert Mage"))
 			{
 					AddTrait("Adept Mage");
 			}
 		}
-		else if(magic >= 90 && !traits.Contains("Expert Mage"))
+		else if(magic >= 95 && !traits.Contains("Expert Mage"))
 		{
 			if(traits.Contains("Adept Mage"))
 			{

@@ -68,6 +68,7 @@ public partial class UiHandler : MonoBehaviour
 			ceasefire12Button.gameObject.SetActive(false);
 			ceasefire24Button.gameObject.SetActive(false);
 			ceasefirePermanentButton.gameObject.SetActive(false);
+			ceasefireHeader.gameObject.SetActive(false);
 			
 			if (diplomacyHandler.GetCeasefireInt(humanPlayer.GetPlayerId() , currentPlayer.GetPlayerId()) == 999)
 			{

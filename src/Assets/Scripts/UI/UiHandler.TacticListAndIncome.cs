@@ -56,7 +56,7 @@ public partial class UiHandler : MonoBehaviour
         income -= (humanPlayer.officers.Count - 1) * 20;
 
         string incomeColourCode = "#ffffff";
-        if (Mathf.Sign(income) == 1)
+        if (income > 0)
         {
             incomeColourCode = "#60f556";
         }
