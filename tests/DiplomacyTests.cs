@@ -68,7 +68,6 @@ public class DiplomacyTests
         Diplomacy.relationDict[3][7] = -40;
         Assert.DoesNotContain("Ceasefire12Turns", session.Do("click " + Window + "Factions/7/Button", "show " + Window + "Offers"));
         Assert.False(session.Visible(Window + "Offers/CeasefireHeader"));
-        Session.Ceasefire(3, 7, 999);
         Assert.False(session.Visible(Window + "Offers/AllyButtons/IntegrateHeader"));
     }
 
